@@ -1,0 +1,108 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class TalkingKing : PRIVINO.UICanvas {
+
+    public Spine.Unity.SkeletonGraphic kingAnim;
+
+    public PRIVINO.UIMasterCanvas mcanvas;
+
+    public List<Hint> hints;
+
+    private Hint currentHint;
+
+    public RectTransform chmurka;
+
+    protected float defChmurkaY = -562f;
+
+	public void showHint(TutorialHint hint)
+    {
+        Debug.Log("SHOW HINT KING");
+        mcanvas.Show(this);
+        currentHint = activateHint(hint);
+        // A hint type with no match in hints makes currentHint null, which throws here before the
+        // later null check.
+        chmurka.anchoredPosition = new Vector2(chmurka.anchoredPosition.x, defChmurkaY + currentHint.churkaYModif);
+        kingAnim.AnimationState.SetAnimation(0, "idle", true);
+        // Idle plays first, then "mowa" after half a second.
+        StartCoroutine(scheduledStartTalk(0.5f));
+        if (currentHint != null && currentHint.time != -1)
+        {
+            StartCoroutine(scheduledHide(currentHint.time));
+        }
+    }
+
+    protected Hint activateHint(TutorialHint h)
+    {
+        Hint hnt = null;
+        for (int i = 0; i < hints.Count; ++i)
+        {
+            if (hints[i].hintType == h)
+            {
+                hints[i].show();
+                hnt = hints[i];
+            }
+            else
+            {
+                hints[i].hide();
+            }
+        }
+        return hnt;
+    }
+
+    public void show(string text, float showTime)
+    {
+        kingAnim.AnimationState.SetAnimation(0, "idle", true);
+        StartCoroutine(scheduledStartTalk(0.5f));
+        mcanvas.Show(this);
+        if (showTime != -1)
+        {
+            StartCoroutine(scheduledHide(showTime));
+        }
+    }
+
+    /// <summary>
+    /// Returns to idle, then hides half a second later if still visible; a manual hide in between
+    /// skips the second step.
+    /// </summary>
+    protected IEnumerator scheduledHide(float t)
+    {
+        yield return new WaitForSeconds(t);
+        if (isVisible())
+        {
+            kingAnim.AnimationState.SetAnimation(0, "idle", true);
+            StartCoroutine(scheduledHideFinal(0.5f));
+        }
+    }
+
+
+    public void hide()
+    {
+        Debug.Log("Hiding hint " + Time.time);
+        mcanvas.Hide(this);
+        GameEngine.instance.guiController.showFocusScreen(false);
+        if (currentHint != null)
+        {
+            currentHint.hide();
+        }
+    }
+
+
+    private IEnumerator scheduledHideFinal(float t)
+    {
+        yield return new WaitForSeconds(t);
+        if (isVisible())
+        {
+            hide();
+        }
+    }
+
+    private IEnumerator scheduledStartTalk(float t)
+    {
+        Debug.Log("WAITING!");
+        yield return new WaitForSeconds(t);
+        Debug.Log("PLAYING MOVAAA!");
+        kingAnim.AnimationState.SetAnimation(0, "mowa", true);
+    }
+}

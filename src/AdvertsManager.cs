@@ -47,7 +47,7 @@ public class AdvertsManager : AdvertisingNetwork {
 	public bool useObvenor = false;
 	public UnityAdsAdvertisingNetwork unityAds;
 
-	public void setAdsTracking(bool flag){
+	public override void setAdsTracking(bool flag){
 		if (useObvenor) {
 			AppLovin.SetHasUserConsent(flag?"true":"false");
 			unityAds.setAdsTracking (flag);
@@ -58,8 +58,10 @@ public class AdvertsManager : AdvertisingNetwork {
 		}
 	}
 
-	protected string obvenorId = "YOUR_OBVENOR_APP_ID";
-	protected string petsObvenor = "YOUR_PETS_OBVENOR_APP_ID";
+	// With obvenorDebugMode on, Obvenor takes the id itself as the configuration URL (e.g. file:///...).
+	public bool obvenorDebugMode = false;
+	public string obvenorId = "YOUR_OBVENOR_APP_ID";
+	public string petsObvenor = "YOUR_PETS_OBVENOR_APP_ID";
 
 	public override void initialize(){
 		// The list is rebuilt from androidNetworks on every call. Clearing first keeps repeated
@@ -73,7 +75,7 @@ public class AdvertsManager : AdvertisingNetwork {
 			if (GameEngine.instance.playerVals.petsEmpire) {
 				obvenorId = petsObvenor;
 			}
-			Obvenor.Initialize(obvenorId, false);
+			Obvenor.Initialize(obvenorId, obvenorDebugMode);
 			ObvenorAdsManager.SetIdForAd("unity_ads", typeof(AdsNetworkUnity));
             ObvenorAdsManager.SetIdForAd("applovin", typeof(AdsNetworkAppLovin));
 			Debug.Log("Initialized OBVENOR " + Time.time);
@@ -92,6 +94,12 @@ public class AdvertsManager : AdvertisingNetwork {
 		this.onFailed = fail;
 		foreach (AdvertisingNetwork network in networks) {
 			network.setRewardedVideoCompleted (done, fail);
+		}
+	}
+
+	public override void setInterstitalHidden(OnMoneyPurchased hide){
+		foreach (AdvertisingNetwork network in networks) {
+			network.setInterstitalHidden (hide);
 		}
 	}
 

@@ -131,11 +131,10 @@ public class AquariumCard : Card
                 firstTime = false;
                 setBackground(aqData.dataId, locked);
                 fishRequired.SetActive(locked);
-                // Uses activeInHierarchy, so a button hidden by an inactive parent is turned on
-                // again in the else branch.
+                // Shown only while diamond options are on.
                 if(!GameEngine.instance.hasDiamondsOptions() && diamondsButton.activeInHierarchy) {
                     diamondsButton.SetActive(false);
-                }else if(!diamondsButton.activeInHierarchy) {
+                }else if(GameEngine.instance.hasDiamondsOptions() && !diamondsButton.activeInHierarchy) {
                     diamondsButton.SetActive(true);
                 }
                 if (!locked)

@@ -106,17 +106,14 @@ public class BlockLayer : MonoBehaviour {
         allowedCellLevel = alloweL;
         initForAllowedLevel(allowedCellLevel);
         cellsToClear.Clear();
-        for (int i = 0; i < cells.Count; i++) {
+        // Backwards, so removing a cell does not shift an unvisited one into its slot.
+        for (int i = cells.Count - 1; i >= 0; i--) {
             respawnResource(i, cells);
         }
 
         calculateInitialEnergy();
     }
 
-    /// <summary>
-    /// Removing from the list while the caller loops forward by index makes the next cell move into
-    /// this slot, so it is skipped in that pass.
-    /// </summary>
     protected void respawnResource(int index, List<Cell> cells) {
         Cell oldCell = cells[index];
         if (oldCell.isUsable()) {

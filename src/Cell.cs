@@ -62,11 +62,12 @@ public class Cell : MonoBehaviour {
 
     }
     /// <summary>
-    /// Counts as cleared and reports zero energy from now on, but does not notify the layer.
+    /// Counts as cleared and reports zero energy from now on; the layer stops waiting for it.
     /// </summary>
     public void setNonUsable() {
         usable = false;
         cleared = true;
+        currentLayer.onCellCleared(this);
 
         setColliderActive(false);
 

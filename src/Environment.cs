@@ -164,11 +164,10 @@ public class Environment : MonoBehaviour {
         for (int i = 0; i < fishesSpeedPerHit; i++) {
             // On wrap the cursor is moved so that currentCounter - i points at the last element.
             if (currentCounter - i < 0) {
-                currentCounter = fishesList.Count - 1 - i;
+                currentCounter = fishesList.Count - 1 + i;
             }
 
-            // Still negative after wrapping means the list is shorter than the steps taken or
-            // empty, so stop.
+            // Still negative after wrapping means the list is empty, so stop.
             if (currentCounter - i < 0) {
                 break;
             }
@@ -372,6 +371,13 @@ public class Environment : MonoBehaviour {
         // Duplicate arrivals are ignored so the count matches distinct creatures at the base.
         if (!inBaseHeroes.Contains(fi)) {
             inBaseHeroes.Add(fi);
+        }
+
+        // A requested upgrade starts once, when the last creature arrives home (called for the
+        // upgrade, or back late from fighting the dragon).
+        if (canUpgradeBase && inBaseHeroes.Count >= fishesList.Count) {
+            canUpgradeBase = false;
+            upgradeBase();
         }
     }
 

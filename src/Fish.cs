@@ -76,7 +76,7 @@ public class Fish : MonoBehaviour {
     /// The transform grows from zero to its world scale. It finishes exactly at delTimeout, because
     /// the 0.1 s tween starts 0.1 s earlier. Example: delTimeout 1.0 starts the tween at 0.9 s.
     /// </summary>
-    public void start(float sc, FishData f, Environment env, bool canRunBooster, float delTimeout = 0.0f) {
+    public void start(float sc, FishData f, Environment env, bool canRunBooster = false, float delTimeout = 0.0f) {
         fishData = f;
         environment = env;
 
@@ -260,7 +260,7 @@ public class Fish : MonoBehaviour {
 
        // The cell the creature stands on has its collider turned off for the search, then
        // restored. This keeps that cell out of what getRandomCell sees.
-       Cell c = environment.board.getCellForPosition(transform.position);
+       Cell c = environment.board.getCellForPosition(transform.position, false);
         if (c != null && !c.isCleared()) {
             c.setColliderActive(false);
         }
@@ -491,7 +491,7 @@ public class Fish : MonoBehaviour {
             return;
         }
 
-        if (state == HeroState.NONE && (Time.time - lastCheckTime) > 0.5f) {
+        if (state == HeroState.SLEEP && (Time.time - lastCheckTime) > 0.5f) {
             setNewTargets();
 
             lastCheckTime = Time.time;

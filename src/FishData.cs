@@ -1,5 +1,4 @@
 using System;
-using DG.Tweening.Core.Easing;
 using System.Numerics;
 using GameToolkit.Localization;
 using UnityEngine;

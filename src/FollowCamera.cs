@@ -145,6 +145,7 @@ public class FollowCamera : MonoBehaviour {
             startPos = transform.position;
         } else {
             startPos = transform.position;
+            startSize = cam.orthographicSize;
             animTime = 0;
         }
     }
@@ -246,7 +247,7 @@ public class FollowCamera : MonoBehaviour {
 
         glpos = new Vector3(glpos.x, glpos.y, transform.position.z);
 
-        if (factor < 1.0f) {
+        if (factor > 1.0f) {
             transform.position = Vector3.Lerp(transform.position, glpos, Time.deltaTime * 2.0f);
         } else {
             transform.position = Vector3.Lerp(transform.position, defPos, Time.deltaTime * 4.0f);

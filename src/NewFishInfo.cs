@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using PRIVINO;
 using DG.Tweening;
-using DG.Tweening.Core;
-using DG.Tweening.Plugins.Options;
 
 public class NewFishInfo : UICanvas
 {

@@ -1,5 +1,4 @@
 using PRIVINO;
-using BasicTools.ButtonInspector;
 
 using UnityEngine;
 using System.Collections;

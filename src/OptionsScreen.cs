@@ -1,6 +1,5 @@
 using UnityEngine;
 using PRIVINO;
-using BasicTools.ButtonInspector;
 
 public class OptionsScreen : UICanvas
 {
@@ -35,7 +34,7 @@ public class OptionsScreen : UICanvas
     /// <summary>
     /// The option enum values must match the buttons array order.
     /// </summary>
-    protected OnOffObject getButton(OptionButton opt)
+    public OnOffObject getButton(OptionButton opt)
     {
         return buttons[(int)opt];
     }

@@ -92,15 +92,11 @@ public class SmokManager : MonoBehaviour
             if (levelsForSmok[i] == lev)
             {
                 diamonds = getDiamondsForSmok(i);
-                // Clamping i also changes the parity test below, so indices 5 and up all count as
-                // odd.
-                if (i >= energies.Length) {
-                    i = energies.Length - 1;
-                }
-                energy = energies[i];
+                // Indices past the energies table use its last entry.
+                energy = energies[Mathf.Min(i, energies.Length - 1)];
                 // Even index carries diamonds, so levels 3, 13 and 21 pay out on every run.
                 hasDiamonds = i % 2 == 0;
-                // Because i is clamped to 5 above, this branch never runs.
+                // Past index 5 an even index carries diamonds only half the time.
                 if (i > 5) {
                     if (hasDiamonds) {
                         hasDiamonds = Random.value < 0.5f;

@@ -213,25 +213,28 @@ namespace obvenor
             _adsNetworksSystem.ReportAdNetworkFail(adTypeName, networkName);
 
         /// <summary>
-        /// True as soon as the manager exists, which may be before any content has finished
-        /// downloading.
+        /// True once the manager exists and every needed content download has finished.
         /// </summary>
         public static bool IsContentManagerReady
         {
             get
             {
-                if (_contentManager != null)
+                if (_contentManager != null && _contentManager.IsReady)
                     return true;
                 return false;
             }
         }
 
         public static bool GetAsset(string id, out ContentAsset asset) => _contentManager.GetAsset(id, out asset);
+        /// <summary>
+        /// The content host used in DebugMode; it may be set to a local one, e.g. "file:///dir/{0}".
+        /// </summary>
+        public static string DebugContentUrl = "http://content-debug.example/{0}";
         public static string GetUrlFromFilePath(string filePath)
         {
             // DebugMode, set by Initialize, picks which host the file path is appended to.
             return String.Format(
-                Obvenor.DebugMode ? "http://content-debug.example/{0}" : "http://cdn.example/{0}",
+                Obvenor.DebugMode ? DebugContentUrl : "http://cdn.example/{0}",
                 filePath);
         }
 

@@ -16,10 +16,9 @@ namespace obvenor.AdsNetworks
 
         public void Initialize(AdsNetworkInfo[] networks)
         {
-            // Sorted descending so that, after the stack constructor pushes items in order, the
-            // lowest weight ends on the bottom and the highest sits on top only if reversed; the
-            // stack order follows this array's enumeration.
-            _networks = networks.OrderByDescending(t => t.Weight).ToArray();
+            // Sorted ascending because the stack constructor pushes items in this order, so the
+            // highest weight ends on top and is served first.
+            _networks = networks.OrderBy(t => t.Weight).ToArray();
             GenerateStackIfNeed();
         }
 

@@ -1,0 +1,6 @@
+public enum BonusType
+{
+    ATTACK_PLAYER,
+    INCOME_GAIN,
+    SPIN_WHEEL
+}

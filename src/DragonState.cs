@@ -1,0 +1,5 @@
+public enum DragonState
+{
+    FLYING,
+    LEAVING
+}

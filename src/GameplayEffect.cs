@@ -1,0 +1,5 @@
+// Clip index in the GAMEPLAY_EFFECT bank.
+public enum GameplayEffect
+{
+    SWORD
+}

@@ -1,0 +1,5 @@
+// Clip index in the SPECIAL_GAMEPLAY bank.
+public enum GameplaySpecialEffect
+{
+    CROWD_CLAPS
+}

@@ -1,0 +1,5 @@
+public enum PinchState
+{
+    NONE,
+    PINCHING
+}

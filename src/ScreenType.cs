@@ -1,0 +1,8 @@
+// Indexes GUIController.screens.
+public enum ScreenType
+{
+    MAIN,
+    MERGE,
+    PETS,
+    MULTIPLIERS
+}

@@ -1,0 +1,7 @@
+// One tab per card list: creatures, special heroes, worlds.
+public enum TabType
+{
+    HEROES,
+    SPECIALS,
+    WORLDS
+}

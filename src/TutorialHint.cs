@@ -1,0 +1,5 @@
+public enum TutorialHint
+{
+    TUTORIAL1_LUMBERJACK,
+    TUTORIAL2_TAP_TO_SPEEDUP
+}

@@ -1,0 +1,10 @@
+namespace obvenor.Config
+{
+    public enum ContentType
+    {
+        Image,
+        Gif,
+        Video,
+        Unknown
+    }
+}

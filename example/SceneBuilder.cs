@@ -813,6 +813,9 @@ namespace Example
                 c.lockedBacks[i] = Img(na, "LockedBack" + i, 0, 0, 280, 380, false).gameObject;
                 c.backNormalsPets[i] = Img(at, "BackNormalPets" + i, 0, 0, 280, 380, false).gameObject;
                 c.backFirstsPets[i] = Img(at, "BackFirstPets" + i, 0, 0, 280, 380, false).gameObject;
+                // The pets backs start hidden: only the pets variant's cards switch them.
+                c.backNormalsPets[i].SetActive(false);
+                c.backFirstsPets[i].SetActive(false);
             }
             c.backNormal = c.backNormals[0];
             c.backFirst = c.backFirsts[0];
@@ -846,6 +849,9 @@ namespace Example
             c.multiInfo2 = Label(c.moreNeeded.transform, "MultiInfo2", "", -60, -60);
             c.moreNeededUncovered = Ui(t, "MoreNeededUncovered", 0, 320, 280, 200);
             c.infoUncoveredSmallPos = Marker(c.moreNeededUncovered.transform, "InfoUncoveredSmall", 0, 0);
+            // Hidden until a press shows them (SpecialCard.init, unlike FishCard.init, does not hide them).
+            c.moreNeeded.SetActive(false);
+            c.moreNeededUncovered.SetActive(false);
             c.attackCounter = Ui(at, "AttackCounter", 110, 80, 60, 60);
             c.attackValue = Label(c.attackCounter.transform, "AttackValue", "", 0, 0);
             // The gem button under the card: uncover a covered card or buy for diamonds.

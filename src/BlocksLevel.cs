@@ -84,9 +84,10 @@ public class BlocksLevel : MonoBehaviour {
 
 
 
-            // The outermost ring is left out of totalEnergy.
+            // The outermost ring is left out of totalEnergy; the others count at full energy, so a
+            // restored, partly cleared board keeps the level's full total.
             if (a < numberOfLayers - 1) {
-                totalEnergy += layers[a].calculateEnergy();
+                totalEnergy += layers[a].getInitialEnergy();
             }
             
         }

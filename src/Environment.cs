@@ -200,22 +200,25 @@ public class Environment : MonoBehaviour {
 
     public Vector3 performMerge(FishData f1, FishData f2, bool sc) {
         List<Fish> fis = new List<Fish>();
-        // Needs at least two creatures of the kind. A kind never spawned has no key, so the
-        // indexer throws instead of returning null. f2 is not used to choose.
+        // Needs one creature of each kind, two when both kinds are the same. A kind never spawned
+        // has no key, so the indexer throws instead of returning null.
         List<Fish> l1 = fishes[f1.dataId];
-        if (l1 == null || l1.Count < 2) {
+        List<Fish> l2 = fishes[f2.dataId];
+        if (l1 == null || l1.Count < (f1 == f2 ? 2 : 1) || l2.Count < 1) {
             return Vector3.zero;
         }
 
         fis.AddRange(l1);
 
         Fish f11 = getRandomFish(fis);
-        // Removed from the copy first so the second pick cannot be the same creature.
+        // The second pick comes from f2's kind, without the first creature so it cannot be picked
+        // twice.
+        fis = new List<Fish>(l2);
         fis.Remove(f11);
         Fish f22 = getRandomFish(fis);
 
         l1.Remove(f11);
-        l1.Remove(f22);
+        l2.Remove(f22);
         fishesList.Remove(f11);
         fishesList.Remove(f22);
 

@@ -507,7 +507,9 @@ public class FishCard : Card{
 
 	void onFliped()
 	{
-		showInfo();
+		// Only merged kinds have merge info to show (showInfo reads fishOne).
+		if(fish.fishOne != null)
+			showInfo();
 		updateState(true, true);
 		flipping = false;
 	}

@@ -234,22 +234,9 @@ public class GameEngine : MonoBehaviour
         {
             environment.goAllToBase();
         }
-        // The level bar needs the saved share's remainder of a full generation's energy; a restored,
-        // partly cleared board counts only what is left in its total, and one with nothing left
-        // regrows at once.
-        float saved = playerVals.getLevelEnergy();
-        BlocksLevel level = environment.board.getBlockLevel();
-        if (level.getTotalEnergy() <= 0f)
-        {
-            environment.generateNewResources(false);
-        }
-        float full = 0f;
-        for (int i = 0; i < level.getLayers() - 1; i++)
-        {
-            full += level.getLayer(i).getInitialEnergy();
-        }
+        // The level bar goes on from its saved share of the level's total energy.
         environment.resetEnergyAchieved();
-        environment.increaseEnergyAchieved(Mathf.Max(0f, level.getTotalEnergy() - (1f - saved) * full));
+        environment.increaseEnergyAchieved(playerVals.getLevelEnergy() * environment.board.getBlockLevel().getTotalEnergy());
         recordCurrentEnergy(true);
         environment.setFishCollisions(true);
         followCamera.resetCamera();
@@ -651,32 +638,12 @@ public class GameEngine : MonoBehaviour
 
     protected void mergeOne(FishData fish, float delay)
     {
-        Vector3 pos;
-        if (fish.fishOne == fish.fishTwo)
-        {
-            pos = environment.performMerge(fish.fishOne, fish.fishTwo, true);
-        }
-        else
-        {
-            // performMerge takes both creatures from one kind, so two kinds are removed one each.
-            pos = environment.board.getBasePosition();
-            removeOne(fish.fishOne);
-            removeOne(fish.fishTwo);
-        }
+        Vector3 pos = environment.performMerge(fish.fishOne, fish.fishTwo, true);
         bool booster = fish.isSpecialHero && fish.booster != null;
         environment.spawnFish(fish.fishPrefab, fish, pos, booster, 0.35f + delay);
         if (booster)
         {
             boostersContainer.activateBooster(fish.booster, 60f * fish.heroTime);
-        }
-    }
-
-    protected void removeOne(FishData kind)
-    {
-        List<Fish> list;
-        if (environment.getFishes().TryGetValue(kind.dataId, out list) && list.Count > 0)
-        {
-            environment.handleDied(list[list.Count - 1], true);
         }
     }
 
@@ -1174,6 +1141,7 @@ public class GameEngine : MonoBehaviour
         float energy = (calculateFishDemage(environment.aquariumData.fishes) / 3 + aquariumContainer.getDemagePerSecondHalf()) * seconds;
         float total = environment.board.getBlockLevel().getTotalEnergy();
         environment.increaseEnergyAchieved(Mathf.Min(energy, total * Mathf.Max(0f, 1f - environment.getEnergyFactor())));
+        recordCurrentEnergy(false);
 
         Debug.Log("Welcome back after " + seconds + " s: " + reward);
         if (reward > 0)

@@ -30,6 +30,8 @@ namespace Tests
         /// <summary>Starts (or restarts, keeping the saves) the game.</summary>
         protected void Start(bool pets = false)
         {
+            // Seeded, so that every run plays the same game.
+            UnityEngine.Random.InitState(1);
             EngineLoop.Reset();
             EngineLoop.SetDataPath(saves);
             scene = SceneBuilder.Build(pets);

@@ -43,12 +43,16 @@ namespace Example
             return card.gameObject == b.gameObject ? data : data + "/" + b.gameObject.name;
         }
 
-        /// <summary>The buttons a player can press now (active and enabled), by name.</summary>
+        /// <summary>The buttons a player can press now (active, enabled, on a shown screen), by name.</summary>
         public SortedDictionary<string, Button> Buttons()
         {
             var r = new SortedDictionary<string, Button>();
             foreach (var b in Gui.GetComponentsInChildren<Button>())
-                if (b.enabled) r[NameOf(b)] = b;
+            {
+                // A button on a hidden (or hiding) screen can't be reached.
+                var canvas = b.GetComponentInParent<UICanvas>();
+                if (b.enabled && (canvas == null || canvas.isVisible())) r[NameOf(b)] = b;
+            }
             return r;
         }
 

@@ -639,12 +639,7 @@ public class GameEngine : MonoBehaviour
     protected void mergeOne(FishData fish, float delay)
     {
         Vector3 pos = environment.performMerge(fish.fishOne, fish.fishTwo, true);
-        bool booster = fish.isSpecialHero && fish.booster != null;
-        environment.spawnFish(fish.fishPrefab, fish, pos, booster, 0.35f + delay);
-        if (booster)
-        {
-            boostersContainer.activateBooster(fish.booster, 60f * fish.heroTime);
-        }
+        spawnHero(fish, pos, 0.35f + delay);
     }
 
     /// <summary>

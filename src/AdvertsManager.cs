@@ -137,7 +137,7 @@ public class AdvertsManager : AdvertisingNetwork {
 		if (availableNetworks.Count > 0) {
 			// Only one randomly chosen network is cached per call, from those still lacking an
 			// interstitial.
-			int ra = (int)(UnityEngine.Random.value * availableNetworks.Count);
+			int ra = UnityEngine.Random.Range(0, availableNetworks.Count);
 			availableNetworks [ra].cacheInterstitial ();
 		}
 	}
@@ -183,18 +183,18 @@ public class AdvertsManager : AdvertisingNetwork {
 	protected AdvertisingNetwork getNetworkToShow(List<AdvertisingNetwork> nets, bool video){
 		Debug.Log("Randoming from " + nets.Count);
 		if (nets.Count > 0) {
-			int ra = (int)(UnityEngine.Random.value * nets.Count);
+			int ra = UnityEngine.Random.Range(0, nets.Count);
 			int index = nets[ra].networkIndex;
 			// Only one re-roll is made when the pick repeats the last network, and it may land on
 			// it again. With a single network it always does.
 			if (randomizeOnSame) {
 				if (!video) {
 					if (index == prevInd) {
-						ra = (int)(UnityEngine.Random.value * nets.Count);
+						ra = UnityEngine.Random.Range(0, nets.Count);
 					}
 				} else {
 					if (index == prevIndVideo) {
-						ra = (int)(UnityEngine.Random.value * nets.Count);
+						ra = UnityEngine.Random.Range(0, nets.Count);
 					}
 				}
 			}
@@ -249,7 +249,7 @@ public class AdvertsManager : AdvertisingNetwork {
 			}
 		}
 		if (availableNetworks.Count > 0) {
-			int ra = (int)(UnityEngine.Random.value * availableNetworks.Count);
+			int ra = UnityEngine.Random.Range(0, availableNetworks.Count);
 			availableNetworks [ra].cacheVideo ();
 		}
 	}

@@ -18,7 +18,7 @@ public class AnimatedImage : MonoBehaviour
     {
         if (Time.time - lastChangeTime >= animationSpeed)
         {
-            image.sprite = sprites[index];
+            image.sprite = sprites[index % sprites.Length];
             index = (index+1)%(sprites.Length);
             lastChangeTime = Time.time;
         }

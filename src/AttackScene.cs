@@ -106,9 +106,7 @@ public class AttackScene : MonoBehaviour {
     }
 
     protected GameObject createCell(Vector3 pos) {
-        // Random.value can return exactly 1, which would make ri equal to Count and go out of
-        // range.
-        int ri = (int)(Random.value * currentEnv.board.cellPrefabs.Count);
+        int ri = Random.Range(0, currentEnv.board.cellPrefabs.Count);
         GameObject pref = currentEnv.board.cellPrefabs[ri].gameObject;
 
         GameObject cell = GameObject.Instantiate(pref, pos, Quaternion.identity);
@@ -235,7 +233,7 @@ public class AttackScene : MonoBehaviour {
             }
         }
         if (avail.Count > 0) {
-            int ri = (int)(Random.value * avail.Count);
+            int ri = Random.Range(0, avail.Count);
             sup = avail[ri];
         }
         if (sup != null) {
@@ -254,7 +252,7 @@ public class AttackScene : MonoBehaviour {
             }
         }
         if (avail.Count > 0) {
-            int ri = (int)(Random.value * avail.Count);
+            int ri = Random.Range(0, avail.Count);
             return avail[ri];
         }
         return null;
@@ -321,7 +319,7 @@ public class AttackScene : MonoBehaviour {
         // Draws until the strength is used up. A draw stronger than what is left is swapped for
         // the pool's first entry, so the last unit may overshoot.
         while (minS > 0 && prefs.Count > 0) {
-            int ri = (int)(Random.value * prefs.Count);
+            int ri = Random.Range(0, prefs.Count);
             FishData pref = prefs[ri];
             if (pref.attackStrength > minS) {
                 pref = prefs[0];
@@ -343,7 +341,7 @@ public class AttackScene : MonoBehaviour {
         for (int i = 0; i < prefs.Count; i++) {
             Fish fish = spawnHero(pos, prefs[i]);
             opponentHeroes.Add(fish);
-            fish.transform.parent = playerPos.transform;
+            fish.transform.parent = opponentPos.transform;
             fish.start(1, prefs[i], null);
             fish.setWatchLeft(true);
             fish.setAttackScene(this);
@@ -427,7 +425,7 @@ public class AttackScene : MonoBehaviour {
     private List<FishData> randomizeList(List<FishData> prefs) {
         List<FishData> newPrefs = new List<FishData>();
         while (prefs.Count > 0) {
-            int ri = (int)(Random.value * prefs.Count);
+            int ri = Random.Range(0, prefs.Count);
             newPrefs.Add(prefs[ri]);
             prefs.RemoveAt(ri);
         }

@@ -144,9 +144,7 @@ public class BlockLayer : MonoBehaviour {
     }
 
     protected GameObject getCellPrefab() {
-        // Random.value can return exactly 1, which would make ri equal to Count and go out of
-        // range.
-        int ri = (int)(Random.value * toRandom.Count);
+        int ri = Random.Range(0, toRandom.Count);
         return toRandom[ri].gameObject;
     }
 
@@ -251,7 +249,7 @@ public class BlockLayer : MonoBehaviour {
     public void clear() {
         for (int i = 0; i < cells.Count; i++) {
             if (cells[i] != null) {
-                Destroy(cells[i]);
+                Destroy(cells[i].gameObject);
             }
         }
     }

@@ -248,8 +248,7 @@ public class Board : MonoBehaviour {
     }
 
     protected GameObject getRandomBack() {
-        // Random.value can return 1, which gives an index equal to Count.
-        int ind = (int)(Random.value * backgroundPrefabs.Count);
+        int ind = Random.Range(0, backgroundPrefabs.Count);
 
         return backgroundPrefabs[ind];
     }

@@ -132,8 +132,7 @@ public class Cell : MonoBehaviour {
             Destroy(currentModel.gameObject);
         }
 
-        // Random.value can return 1, which gives an index equal to the array length.
-        int chance = (int)(Random.value * modelsPrefabs.Length);
+        int chance = Random.Range(0, modelsPrefabs.Length);
 
         GameObject created = (GameObject)Instantiate(modelsPrefabs[chance].gameObject);
         created.transform.parent = transform;

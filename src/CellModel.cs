@@ -133,6 +133,14 @@ public class CellModel : MonoBehaviour {
         }
     }
 
+    // A model destroyed without hide, under a new base or with its cell, gives its slot back too.
+    void OnDestroy() {
+        if (animWorking) {
+            animWorking = false;
+            currentAnims--;
+        }
+    }
+
     public virtual void playHit() {
         float limit_time = 0.7f;
         // Hits within 0.7 seconds of the last one are ignored so punch tweens do not stack.
@@ -162,7 +170,7 @@ public class CellModel : MonoBehaviour {
             destroyedModel.transform.DOScaleY(1, 0.1f);
         }
         else {
-            destroyedModel.transform.localScale = new Vector3(1, 1, 1);
+            destroyedModel.transform.localScale = new Vector3(destroyedModel.transform.localScale.x, 1, destroyedModel.transform.localScale.z);
             normalModel.SetActive(false);
         }
     }

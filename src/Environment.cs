@@ -260,8 +260,7 @@ public class Environment : MonoBehaviour {
     }
 
     protected Fish getRandomFish(List<Fish> fis) {
-        // Random.value can return 1, which would give an index equal to Count.
-        int index = (int)(Random.value * fis.Count);
+        int index = Random.Range(0, fis.Count);
         return fis[index];
     }
 

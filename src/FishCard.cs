@@ -140,12 +140,9 @@ public class FishCard : Card{
 		if (fish.localizedName != null)
 		{
 			fishName.text = fish.localizedName.Value;
-			// The handler captures this card and is never removed, so it still runs after the card
-			// is destroyed.
-			GameToolkit.Localization.Localization.Instance.LocaleChanged += (sender, e) =>
-			{
-				fishName.text = fish.localizedName.Value;
-			};
+			// Subscribed once per card and removed when the card is destroyed.
+			GameToolkit.Localization.Localization.Instance.LocaleChanged -= onLocaleChanged;
+			GameToolkit.Localization.Localization.Instance.LocaleChanged += onLocaleChanged;
 		}
 		else
 		{
@@ -262,11 +259,11 @@ public class FishCard : Card{
 		{
 			return;
 		}
-		// A card that is still covered cannot be bought. It only shows its info when the previous
-		// hero is already available.
+		// A card that is still covered cannot be bought. A merged kind's card only shows its info
+		// when the previous hero is already available.
 		if(!GameEngine.instance.playerVals.isFishAvailable(fish.dataId))
 		{
-			if(fish.prefHero != null && GameEngine.instance.playerVals.isFishAvailable(fish.prefHero.dataId))
+			if(fish.fishOne != null && fish.prefHero != null && GameEngine.instance.playerVals.isFishAvailable(fish.prefHero.dataId))
 			{
 				lastClickTIme = Time.time;
 				showInfo ();
@@ -503,6 +500,16 @@ public class FishCard : Card{
 		// illusion.
 		availableCard.localScale = new Vector3(0, 1, 1);
 		availableCard.DOScaleX(1, flipTime).OnComplete(onFliped);
+	}
+
+	protected void onLocaleChanged(object sender, GameToolkit.Localization.LocaleChangedEventArgs e)
+	{
+		fishName.text = fish.localizedName.Value;
+	}
+
+	void OnDestroy()
+	{
+		GameToolkit.Localization.Localization.Instance.LocaleChanged -= onLocaleChanged;
 	}
 
 	void onFliped()

@@ -354,6 +354,10 @@ public class FollowCamera : MonoBehaviour {
             tweener.Kill();
             tweener = null;
         }
+        if(zoomTween != null) {
+            zoomTween.Kill();
+            zoomTween = null;
+        }
 
         destCameraSize = defCameraSize;
         cam.orthographicSize = defCameraSize;

@@ -355,6 +355,7 @@ public class LeaderboardsAccessor : MonoBehaviour
         var board = Social.CreateLeaderboard();
         board.id = boardName;
         board.userScope = UserScope.Global;
+        board.SetUserFilter(friends);
         Debug.Log("Retrieve friends score: " + board.id);
         board.LoadScores(delegate (bool scoresloaded) {
             Debug.Log("Scores loaded: " + scoresloaded);
@@ -519,7 +520,7 @@ public class LeaderboardsAccessor : MonoBehaviour
         }
         if (biggerStrength.Count > 0)
         {
-            int random = (int)(UnityEngine.Random.value * biggerStrength.Count);
+            int random = UnityEngine.Random.Range(0, biggerStrength.Count);
             res = biggerStrength[random];
         }
 
@@ -527,7 +528,7 @@ public class LeaderboardsAccessor : MonoBehaviour
         {
             Debug.Log("Social hasnt found bigger likes " + sortedPlayers.Count);
             // could be in top 10
-            int index = (int)Utils.getRandom(0, sortedPlayers.Count);
+            int index = UnityEngine.Random.Range(0, sortedPlayers.Count);
             res = sortedPlayers[index];
             if (res.userId == Social.localUser.id)
             {

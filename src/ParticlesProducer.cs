@@ -71,9 +71,8 @@ public class ParticlesProducer : MonoBehaviour
 
     private GameObject createParticle()
     {
-        // Random.value can return exactly 1, which would index one past the end of particles; the
-        // array must also be non-empty.
-        int type = (int) (UnityEngine.Random.value * particles.Length);
+        // The array must be non-empty.
+        int type = UnityEngine.Random.Range(0, particles.Length);
         GameObject go = Instantiate(particles[type]) as GameObject;
         go.transform.position = GameEngine.instance.guiController.transform.position;
         go.transform.SetParent(transform);

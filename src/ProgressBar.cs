@@ -43,6 +43,9 @@ public class ProgressBar : MonoBehaviour {
     {
         animTime = time;
 
+        // A wrap still punching ends first; the last target's fill tweens are dropped.
+        transform.DOKill(true);
+        progressImg.DOKill();
         destVal = value;
 
         if (currentVal > value || value == 0f)

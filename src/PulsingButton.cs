@@ -26,6 +26,7 @@ public class PulsingButton : MonoBehaviour {
         transform.DOKill();
         // Restoring the scale here means the next enable starts a pulse from the rest size.
         transform.localScale = initialSc;
+        small = true;
     }
 
     private void handleSwitchScale()

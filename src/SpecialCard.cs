@@ -39,11 +39,8 @@ public class SpecialCard : FishCard
         if (fish.localizedName != null)
         {
             fishName.text = fish.localizedName.Value;
-            // Subscribes a new handler on every init call, and nothing shown removes it, so
-            // repeated inits stack updates.
-            GameToolkit.Localization.Localization.Instance.LocaleChanged += (sender, e) => {
-                fishName.text = fish.localizedName.Value;
-            }; 
+            GameToolkit.Localization.Localization.Instance.LocaleChanged -= onLocaleChanged;
+            GameToolkit.Localization.Localization.Instance.LocaleChanged += onLocaleChanged;
         }
         else
         {

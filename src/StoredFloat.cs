@@ -21,8 +21,7 @@ public class StoredFloat : StoredValue
         }
         else
         {
-            // The argument is cast to int before being used as the default.
-            value = ObscuredPrefs.GetFloat(storeKey, (int)val);
+            value = ObscuredPrefs.GetFloat(storeKey, System.Convert.ToSingle(val));
         }
     }
 

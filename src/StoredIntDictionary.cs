@@ -52,6 +52,7 @@ public class StoredIntDictionary : StoredValue
         base.clear();
 
         // Stores an empty string, which load reads back as an empty map.
+        data = new Dictionary<int, int>();
         string raw = string.Empty;
         ObscuredPrefs.SetString(storeKey, raw);
         ObscuredPrefs.Save();

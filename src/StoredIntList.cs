@@ -45,6 +45,7 @@ public class StoredIntList : StoredValue
     {
         base.clear();
 
+        data = new List<int>();
         string raw = string.Empty;
         ObscuredPrefs.SetString(storeKey, raw);
         ObscuredPrefs.Save();

@@ -12,6 +12,9 @@ public class TalkingKing : PRIVINO.UICanvas {
 
     private Hint currentHint;
 
+    // The pending hide of the hint shown last; a manual hide stops it.
+    protected Coroutine hideRoutine;
+
     public RectTransform chmurka;
 
     protected float defChmurkaY = -562f;
@@ -21,15 +24,14 @@ public class TalkingKing : PRIVINO.UICanvas {
         Debug.Log("SHOW HINT KING");
         mcanvas.Show(this);
         currentHint = activateHint(hint);
-        // A hint type with no match in hints makes currentHint null, which throws here before the
-        // later null check.
-        chmurka.anchoredPosition = new Vector2(chmurka.anchoredPosition.x, defChmurkaY + currentHint.churkaYModif);
+        if (currentHint != null)
+            chmurka.anchoredPosition = new Vector2(chmurka.anchoredPosition.x, defChmurkaY + currentHint.churkaYModif);
         kingAnim.AnimationState.SetAnimation(0, "idle", true);
         // Idle plays first, then "mowa" after half a second.
         StartCoroutine(scheduledStartTalk(0.5f));
         if (currentHint != null && currentHint.time != -1)
         {
-            StartCoroutine(scheduledHide(currentHint.time));
+            hideRoutine = StartCoroutine(scheduledHide(currentHint.time));
         }
     }
 
@@ -58,7 +60,7 @@ public class TalkingKing : PRIVINO.UICanvas {
         mcanvas.Show(this);
         if (showTime != -1)
         {
-            StartCoroutine(scheduledHide(showTime));
+            hideRoutine = StartCoroutine(scheduledHide(showTime));
         }
     }
 
@@ -72,7 +74,7 @@ public class TalkingKing : PRIVINO.UICanvas {
         if (isVisible())
         {
             kingAnim.AnimationState.SetAnimation(0, "idle", true);
-            StartCoroutine(scheduledHideFinal(0.5f));
+            hideRoutine = StartCoroutine(scheduledHideFinal(0.5f));
         }
     }
 
@@ -80,6 +82,8 @@ public class TalkingKing : PRIVINO.UICanvas {
     public void hide()
     {
         Debug.Log("Hiding hint " + Time.time);
+        if (hideRoutine != null)
+            StopCoroutine(hideRoutine);
         mcanvas.Hide(this);
         GameEngine.instance.guiController.showFocusScreen(false);
         if (currentHint != null)

@@ -1,5 +1,6 @@
 using System;
 using System.Numerics;
+using System.Linq;
 using System.Reflection;
 using DG.Tweening;
 using UnityEngine;
@@ -67,6 +68,15 @@ namespace Tests
         }
 
         [Fact]
+        public void ACoveredPlainCardWhosePreviousHeroIsOwnedBuysNothing()
+        {
+            scene.Kind("Miner").prefHero = scene.Kind("Lumberjack");
+            Assert.False(vals.isFishAvailable(scene.Kind("Miner").dataId));
+            Press("Miner");
+            Assert.Equal(0, Count("Miner"));
+        }
+
+        [Fact]
         public void TheMultiplierBuysAFlockAndFallsBackToOneWhenNothingCanBeBoughtWithIt()
         {
             StartWith("Lumberjack", 0, level: 3);
@@ -124,6 +134,10 @@ namespace Tests
             Assert.True(scene.MainCamera.orthographicSize > size + 0.5f);
             Start();
             Assert.Equal(5, engine.environment.board.getBlockLevel().getLayers());
+            var cells = UnityEngine.Object.FindObjectsOfType<Cell>().Select(c => c.gameObject).ToList();
+            engine.environment.board.getBlockLevel().clear();
+            EngineLoop.Step(Frame);
+            Assert.All(cells, c => Assert.True(c == null));
         }
 
         [Fact]
@@ -233,6 +247,7 @@ namespace Tests
         [Fact]
         public void OnAnUpgradeLevelAllGoHomeTheNewBaseIsBuiltAndTheyGoBackToWork()
         {
+            CellModel.currentAnims = 0;   // a fresh process: no cell animates yet
             StartWith("Lumberjack", 5, level: 2, bar: 1f);
             Wait(2);
             var env = engine.environment;
@@ -245,6 +260,8 @@ namespace Tests
             Assert.StartsWith("Base1", env.board.getCurrentBase().name);
             Assert.False(env.board.getCellForPosition(new Vector3(2, 0, 0), true).isUsable());
             Wait(3);
+            // The cells under the new base gave back their animation slots.
+            Assert.Equal(UnityEngine.Object.FindObjectsOfType<CellModel>().Count(m => m.normalModel.GetComponent<Spine.Unity.SkeletonAnimation>()?.AnimationState.GetCurrent(0) != null), CellModel.currentAnims);
             Assert.Contains(fishes, f => HomeDistance(f) > 1.5f);
         }
     }

@@ -63,6 +63,21 @@ namespace Tests
         }
 
         [Fact]
+        public void CardsRebuiltForATabNoLongerFollowTheLanguage()
+        {
+            var field = typeof(Localization).GetField("LocaleChanged", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            int Followers() => ((System.Delegate)field.GetValue(Localization.Instance))?.GetInvocationList().Length ?? 0;
+            int followers = Followers();
+            Press("TabSpecials");
+            Press("TabHeroes");
+            EngineLoop.Step(Frame);
+            Assert.Equal(followers, Followers());
+            Press("Options");
+            Press("LanguageNext");
+            Assert.Equal("DRWAL", CardName("Lumberjack"));
+        }
+
+        [Fact]
         public void BackKeyClosesAnOpenWindowBeforeTheGameMayQuit()
         {
             Assert.True(scene.Gui.canQuit());

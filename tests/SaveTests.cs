@@ -119,6 +119,27 @@ namespace Tests
         }
 
         [Fact]
+        public void AClearedListOrMapHoldsNothingAfterwards()
+        {
+            var list = new GameObject("List").AddComponent<StoredIntList>();
+            var map = new GameObject("Map").AddComponent<StoredIntDictionary>();
+            list.storeKey = "testList";
+            map.storeKey = "testMap";
+            list.load(null);
+            map.load(null);
+            list.setValue(new System.Collections.Generic.List<int> { 4, 8 });
+            map.setValue(new System.Collections.Generic.Dictionary<int, int> { { 1, 2 } });
+            list.clear();
+            map.clear();
+            list.save();
+            map.save();
+            Assert.Empty((System.Collections.IEnumerable)list.getValue());
+            Assert.Empty((System.Collections.IEnumerable)map.getValue());
+            list.load(null);
+            Assert.Empty((System.Collections.IEnumerable)list.getValue());
+        }
+
+        [Fact]
         public void WelcomeBackDoublesThroughARewardedVideo()
         {
             vals.increaseFish(Id("Miner"), 4);

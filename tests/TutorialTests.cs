@@ -106,6 +106,23 @@ namespace Tests
         }
 
         [Fact]
+        public void AHintShownAfterAManualHideIsNotHiddenByTheEarlierHintsTimer()
+        {
+            tut.king.showHint(TutorialHint.TUTORIAL2_TAP_TO_SPEEDUP);   // hides itself after 6 s
+            Idle(3f);
+            tut.king.hide();
+            tut.king.showHint(TutorialHint.TUTORIAL1_LUMBERJACK);       // stays until hidden
+            Idle(5f);
+            Assert.Contains("TalkingKing", scene.VisibleScreens());
+            Assert.True(HintShown(TutorialHint.TUTORIAL1_LUMBERJACK));
+
+            // A hint type the king has no text for shows the king alone.
+            tut.king.hints.RemoveAt(1);
+            tut.king.showHint(TutorialHint.TUTORIAL2_TAP_TO_SPEEDUP);
+            Assert.False(HintShown(TutorialHint.TUTORIAL1_LUMBERJACK));
+        }
+
+        [Fact]
         public void AMessageShowsItsTextForItsTime()
         {
             Press("Vip");

@@ -45,6 +45,7 @@ namespace UnityEngine.SocialPlatforms
     public interface ILeaderboard
     {
         void LoadScores(Action<bool> callback);
+        void SetUserFilter(string[] userIDs);
         string id { get; set; }
         UserScope userScope { get; set; }
         Range range { get; set; }
@@ -78,6 +79,7 @@ namespace UnityEngine.SocialPlatforms
         public string title => id;
         public bool loading => false;
         public void LoadScores(Action<bool> callback) => callback(false);
+        public void SetUserFilter(string[] userIDs) { }   // nobody is signed in: no scores to filter
     }
 }
 

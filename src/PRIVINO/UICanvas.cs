@@ -91,8 +91,8 @@ namespace PRIVINO
                 }
             }
 
-            // Waits until every element is Idle; an element skipped above that stays Hidden keeps
-            // this loop waiting.
+            // Waits until every element animated in above is Idle; the ones skipped above stay
+            // Hidden and are not waited for.
             while (!CheckAllElementsReachedDesiredState(UIElement.State.Idle))
             {
                 yield return null;
@@ -136,6 +136,7 @@ namespace PRIVINO
             {
                 foreach (UIElement e in _elements)
                 {
+                    if (desiredState == UIElement.State.Idle && e.HideOnStart && !e.BringInOnIn) continue;
                     if (e.ElementState != desiredState)
                     {
                         return false;

@@ -1,6 +1,7 @@
 using System;
 using PRIVINO;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
@@ -42,6 +43,21 @@ namespace Tests
             Assert.True(shown.isVisible());
             Assert.True(hidden.isHidden());
             Assert.True(ended);
+        }
+
+        [Fact]
+        public void FadedTextIsFadedBackInWhenShownAgain()
+        {
+            var panel = Element("Panel");
+            panel.EnableAnimationsIn = panel.EnableAnimationsOut = true;
+            panel.AnimationsIn.BaseAnimationFade.Enabled = panel.AnimationsOut.BaseAnimationFade.Enabled = true;
+            var text = Ui(panel.transform, "Label").AddComponent<Text>();
+            Show();
+            master.Hide(screen);
+            EngineLoop.Run(1f);
+            Assert.Equal(0f, text.color.a, 3);
+            Show();
+            Assert.Equal(1f, text.color.a, 3);
         }
 
         public void Dispose() => EngineLoop.Reset();

@@ -95,8 +95,7 @@ namespace PRIVINO
                 totalDuration += BaseAnimationFade.Duration + BaseAnimationFade.Delay;
                 if (animateIn)
                 {
-                    // Fade "in" only touches Image components; Text children are faded out below
-                    // but are never faded back in here.
+                    // Fade "in" brings back the Image and Text children that "out" fades to zero.
                     Image[] images = rectTransform.gameObject.GetComponentsInChildren<Image>();
                     foreach (Image image in images)
                     {
@@ -104,6 +103,15 @@ namespace PRIVINO
                         // keeping each image's RGB.
                         image.color = new Color(image.color.r, image.color.g, image.color.b, 0f);
                         image.DOFade(BaseAnimationFade.DestAlpha, BaseAnimationFade.Duration)
+                            .SetEase(BaseAnimationFade.Easing)
+                            .SetDelay(BaseAnimationFade.Delay);
+                    }
+
+                    Text[] texts = rectTransform.gameObject.GetComponentsInChildren<Text>();
+                    foreach (Text text in texts)
+                    {
+                        text.color = new Color(text.color.r, text.color.g, text.color.b, 0f);
+                        text.DOFade(BaseAnimationFade.DestAlpha, BaseAnimationFade.Duration)
                             .SetEase(BaseAnimationFade.Easing)
                             .SetDelay(BaseAnimationFade.Delay);
                     }

@@ -41,13 +41,13 @@ namespace PRIVINO
         // returns the total time the animations need to finish
         public float Animate(RectTransform rectTransform, Vector2 initialAnchoredPosition, Vector3 initialScale, bool animateIn)
         {
-            // Sum of duration plus delay of every enabled channel, not the longest one; with slide
-            // 0.5+0 and scale 0.3+0.2 it returns 1.0 even though both finish by 0.5.
+            // The channels run in parallel, so this is the longest duration plus delay of the
+            // enabled ones; with slide 0.5+0 and scale 0.3+0.2 it returns 0.5.
             float totalDuration = 0f;
 
             if (BaseAnimationSlide.Enabled)
             {
-                totalDuration += BaseAnimationSlide.Duration + BaseAnimationSlide.Delay;
+                totalDuration = Mathf.Max(totalDuration, BaseAnimationSlide.Duration + BaseAnimationSlide.Delay);
                 if (animateIn)
                 {
                     // For "in", the element is snapped to the hidden offset first, so the slide
@@ -71,7 +71,7 @@ namespace PRIVINO
 
             if (BaseAnimationScale.Enabled)
             {
-                totalDuration += BaseAnimationScale.Duration + BaseAnimationScale.Delay;
+                totalDuration = Mathf.Max(totalDuration, BaseAnimationScale.Duration + BaseAnimationScale.Delay);
                 if (animateIn)
                 {
                     // Scale "in" starts from HiddenScale, and "out" is first reset to the initial
@@ -92,7 +92,7 @@ namespace PRIVINO
 
             if (BaseAnimationFade.Enabled)
             {
-                totalDuration += BaseAnimationFade.Duration + BaseAnimationFade.Delay;
+                totalDuration = Mathf.Max(totalDuration, BaseAnimationFade.Duration + BaseAnimationFade.Delay);
                 if (animateIn)
                 {
                     // Fade "in" brings back the Image and Text children that "out" fades to zero.

@@ -174,8 +174,8 @@ namespace PRIVINO
             {
                 ElementState = State.AnimatingIn;
                 float totalDuration = AnimationsIn.Animate(Rect, InitialAnchoredPosition, InitialScale, true);
-                // Waits the summed time from Animate, so the element turns Idle only after the
-                // longest possible end.
+                // Waits the time from Animate, so the element turns Idle when its longest
+                // channel ends.
                 yield return new WaitForSeconds(totalDuration);
                 StartIdleAnimation();
             }

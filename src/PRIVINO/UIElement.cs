@@ -253,6 +253,7 @@ namespace PRIVINO
                 Rect.DOKill();
                 Rect.anchoredPosition = InitialAnchoredPosition;
                 Rect.localScale = InitialScale;
+                if (IdleAnimation == IdleAnimationType.Rotating) Rect.localRotation = Quaternion.identity;
             }
             _animatingIdle = false;
         }
@@ -274,9 +275,9 @@ namespace PRIVINO
             while (true)
             {
                 float t = (Mathf.Sin(Time.time * IdleRotation.SpeedComponent + IdleRotation.TimeOffset) + 1) / 2;
-                // Sets world rotation, not local rotation, and StopIdleAnimation does not reset
-                // it.
-                transform.rotation = Quaternion.Slerp(Quaternion.Euler(0, 0, IdleRotation.MinRot), Quaternion.Euler(0, 0, IdleRotation.MaxRot), t);
+                // Sets the local rotation between MinRot and MaxRot; StopIdleAnimation puts it back
+                // to zero.
+                transform.localRotation = Quaternion.Slerp(Quaternion.Euler(0, 0, IdleRotation.MinRot), Quaternion.Euler(0, 0, IdleRotation.MaxRot), t);
                 yield return null;
             }
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Example;
@@ -27,7 +28,7 @@ namespace Tests
  {'network_id':'1','type_id':'2','weight':'2','network_iid':'applovin','type_iid':'video'}],
 'content':[{'name':'crosspromo_promo','type':'video','file':'promo.mp4','url':'store/promo','limit':'3','metats':'1','filets':'1'},
  {'name':'crosspromostatic_promo','type':'image','file':'promo.png','metats':'1','filets':'1'}],
-'meta':[{'key':'interstitial_gameover_delay','value':'5'},{'key':'interstitial_delay','value':'100'},{'key':'unity_ads','value':'2'}]}").Replace('\'', '"');
+'meta':[{'key':'interstitial_gameover_delay','value':'5'},{'key':'interstitial_delay','value':'100'},{'key':'unity_ads','value':'2'},{'key':'net_off','value':'0'}]}").Replace('\'', '"');
 
         /// <summary>A PNG header of a 64x32 image.</summary>
         static readonly byte[] Png = { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 0, 0, 0, 13, 0x49, 0x48, 0x44, 0x52, 0, 0, 0, 64, 0, 0, 0, 32, 8, 6, 0, 0, 0 };
@@ -56,7 +57,7 @@ namespace Tests
 
             // No file and no backup: no configuration, and AdvertsManager shows no video.
             StartObvenor(new Uri(configFile).AbsoluteUri);
-            Assert.True(results.Count > 0 && !results.Contains(true));
+            Assert.Equal(new[] { false }, results);
             var diamonds = vals.getDiamonds();
             engine.showVideoForGems(5);
             Assert.Equal(diamonds, vals.getDiamonds());
@@ -65,13 +66,17 @@ namespace Tests
             File.WriteAllBytes(Path.Combine(cdn, "promo.png"), Png);
             results.Clear();
             StartObvenor(new Uri(configFile).AbsoluteUri);
-            Assert.True(results.Count > 0 && results.TrueForAll(r => r));
+            // One completion per start, however often Initialize ran before.
+            Assert.Equal(new[] { true }, results);
             Assert.True(ObvenorAdsManager.Initialized);
             Assert.Equal("local-test", Obvenor.AppKey);
             Assert.Equal(Config, ConfigurationBackup.GetLastSavedConfig());
             // Highest weight first; unity_ads twice, as its metadata count says.
             Assert.Equal(new[] { "unity_ads", "unity_ads", "applovin", "unity_ads" },
                 Enumerable.Range(0, 4).Select(i => Obvenor.NextAdNetworkForType("video").NetworkName));
+            // When every network's count is zero, the top one serves rather than the stack cycling forever.
+            var off = new AdsNetworkInfo { NetworkName = "net_off", Weight = 1, TypeName = "video" };
+            Assert.Equal("net_off", new AdsNetworksSystem(new[] { off }).NextAdNetworkForType("video").NetworkName);
             engine.showVideoForGems(5);
             Assert.Equal(diamonds + 5, vals.getDiamonds());
 
@@ -93,13 +98,26 @@ namespace Tests
             Assert.Equal("crosspromo_promo", promo.VideoAsset.Id);
             Assert.Equal(64, promo.StaticFrame.width);
 
+            // A content downloader reports only its own downloads (not a config fetched again), each with its own entry.
+            var downloader = new ContentDownloader();
+            var limits = new List<int>();
+            downloader.OnAssetDownloadCompleted += (asset, ok) => limits.Add(asset.ShowLimit);
+            ConfigurationDownloader.DownloadFromUrl(new Uri(configFile).AbsoluteUri);
+            foreach (var limit in new[] { 1, 2 })
+            {
+                Wait(0.1f);
+                downloader.DownloadAsset(new ContentEntry { Name = "crosspromostatic_promo", Type = ContentType.Image, FilePath = "promo.png", Limit = limit });
+            }
+            Wait(0.1f);
+            Assert.Equal(new[] { 1, 2 }, limits);
+
             // Nothing to download: the backup configuration and the content cached on disk serve.
             File.Delete(configFile);
             File.Delete(Path.Combine(cdn, "promo.png"));
             results.Clear();
             StartObvenor(new Uri(configFile).AbsoluteUri);
             Obvenor.OnInitializationCompleted -= onInit;
-            Assert.True(results.Count > 0 && results.TrueForAll(r => r));
+            Assert.Equal(new[] { true }, results);
             Assert.True(Obvenor.GetAsset("crosspromostatic_promo", out image));
             Assert.Equal(Png, image.Bytes);
         }
@@ -130,6 +148,17 @@ namespace Tests
             json = Json();
             json.meta_ts = "";
             Assert.False(ConfigurationParser.Parse(json, out c));
+
+            // A culture with a decimal comma still reads the config's point.
+            var culture = CultureInfo.CurrentCulture;
+            var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            comma.NumberFormat.NumberGroupSeparator = " ";
+            CultureInfo.CurrentCulture = comma;
+            json = Json();
+            json.networks[0].weight = "2.5";
+            try { Assert.True(ConfigurationParser.Parse(json, out c) && c.AdsNetworks[0].Weight == 2.5); }
+            finally { CultureInfo.CurrentCulture = culture; }
         }
 
         [Fact]

@@ -77,12 +77,13 @@ namespace obvenor
 
         /// <summary>
         /// Always returns false. The result arrives later through OnInitializationCompleted once
-        /// the config download finishes. Each call adds the completion handler to
-        /// ConfigurationDownloader again.
+        /// the config download finishes. A repeated call keeps a single completion handler on
+        /// ConfigurationDownloader.
         /// </summary>
         public static bool Initialize(string appKey, bool debugMode = false)
         {
             DebugMode = debugMode;
+            ConfigurationDownloader.OnDownloadConfigCompleted -= OnDownloadConfigCompleted;
             ConfigurationDownloader.OnDownloadConfigCompleted += OnDownloadConfigCompleted;
             if (debugMode)
             {

@@ -50,7 +50,10 @@ namespace obvenor.AdsNetworks
             }
             
             // A metadata count of zero or less makes this pop straight away, so such a network is
-            // skipped.
+            // skipped. If every network has such a count, popping would only refill the stack and
+            // recurse forever, so the top one is served instead.
+            if (_networks.All(t => Obvenor.HasMetadataKey(t.NetworkName) && Obvenor.GetMetadataValue(t.NetworkName, 0) <= 0))
+                return _networksStacks.Peek();
             _networksStacks.Pop();
             StackUpdated();
             return Next();

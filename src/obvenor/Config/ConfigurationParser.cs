@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using obvenor.Utils;
 
 namespace obvenor.Config
@@ -53,9 +54,8 @@ namespace obvenor.Config
                 {
                     adsNetwork.Id = int.Parse(json.networks[i].network_id);
                     adsNetwork.TypeId = int.Parse(json.networks[i].type_id);
-                    // double.Parse follows the current culture, so a decimal separator that
-                    // differs from it fails here and rejects the config.
-                    adsNetwork.Weight = double.Parse(json.networks[i].weight);
+                    // The config writes the weight with a point, whatever the device's culture.
+                    adsNetwork.Weight = double.Parse(json.networks[i].weight, CultureInfo.InvariantCulture);
                 }
                 catch (Exception ex)
                 {

@@ -27,28 +27,32 @@ namespace obvenor.Content
             }
             else
             {
-                // Entries are never removed from this list, and a lookup by name finds the first
-                // match.
+                // The entry stays on this list until its download ends.
                 _downloadingContent.Add(info);
                 Obvenor.DataDownloader.Download(info.Name, Obvenor.GetUrlFromFilePath(info.FilePath));
             }
         }
 
         /// <summary>
-        /// Receives every shared download, including the config, which would then count as a
-        /// content completion.
+        /// Receives every shared download, including the config; only this downloader's own
+        /// entries count as content completions.
         /// </summary>
         private void OnDownloadedData(MonoBehaviours.ObvenorDataDownloader.DownloadedData downloadedData)
         {
+            // The entry leaves the list here, so a later download of the same name gets its own,
+            // newer entry.
+            int index = _downloadingContent.FindIndex(t => t.Name == downloadedData.DataId);
+            if (index < 0)
+                return;
+            var entry = _downloadingContent[index];
+            _downloadingContent.RemoveAt(index);
+
             if (downloadedData.Success)
             {
                 Utils.Logger.Info("Downloaded " + downloadedData.Data.Length + " bytes");
 
                 try
                 {
-                    // If no entry matches, Find returns a default entry and the asset gets a null
-                    // id.
-                    var entry = _downloadingContent.Find(t => t.Name == downloadedData.DataId);
                     var asset = CreateContentAsset(entry, downloadedData.Data);
                     OnAssetDownloadCompleted?.Invoke(asset, true);
                 }

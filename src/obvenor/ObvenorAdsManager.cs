@@ -206,6 +206,7 @@ namespace obvenor
             if (!Obvenor.IsAdTypeSupported("video"))
             {
                 Logger.Error($"{"video"} is not enabled for this application!");
+                onFailed?.Invoke();
                 return false;
             }
             

@@ -43,6 +43,8 @@ namespace UnityEngine.Networking
         public bool isDone { get; private set; }
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest { url = uri };
+        /// <summary>Nothing native to release here.</summary>
+        public void Dispose() { }
 
         public UnityWebRequestAsyncOperation SendWebRequest() =>
             new UnityWebRequestAsyncOperation { m_Task = Task.Run(Fetch), m_Frame = Time.frameCount };

@@ -36,7 +36,6 @@ namespace obvenor.MonoBehaviours
         {
             Utils.Logger.Info("Downloading from: " + url);
             var www = UnityWebRequest.Get(url);
-            // The request is not disposed after use.
             yield return www.SendWebRequest();
             if (www.isNetworkError || www.isHttpError)
             {
@@ -48,6 +47,8 @@ namespace obvenor.MonoBehaviours
             {
                 OnDataDownloadCompleted(new DownloadedData(dataId, www.downloadHandler.data, true));
             }
+            // The listeners have had the data; this releases the request and its native buffers.
+            www.Dispose();
         }
     }
 }

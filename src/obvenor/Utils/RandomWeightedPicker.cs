@@ -24,9 +24,13 @@ namespace obvenor.Utils
         public T Next()
         {
             double random = Random.Range(0f, (float) _totalWeight);
+            // The float range includes its end, and the cast may round up: a roll at or past the
+            // total takes the last item that has weight. With no items, Last finds no match.
+            if (random >= _totalWeight)
+                return _items.Last(item => item.Weight > 0);
             // Subtracts weights in order until the remainder goes negative. Example: weights 1 and
             // 3 give a total of 4. A roll of 2.5 gives 1.5, then -1.5, so the second item is
-            // picked. With no items, First finds no match.
+            // picked.
             return _items.First(item => (random -= item.Weight) < 0);
         }
     }

@@ -82,15 +82,15 @@ namespace PRIVINO
                     Rect.DOKill();
                     // The bounce is relative to InitialScale, not the current scale, so it always
                     // returns to the rest size.
-                    var currentScale = InitialScale;
+                    var initialScale = InitialScale;
                     // Each half takes half the Duration; with 0.3 and 0.8 it shrinks to 80% in
                     // 0.15s and grows back in 0.15s.
-                    Rect.DOScale(currentScale * OnClickAnimationScale.ScaleMultiplier,
+                    Rect.DOScale(initialScale * OnClickAnimationScale.ScaleMultiplier,
                             OnClickAnimationScale.Duration * 0.5f)
                         .SetEase(OnClickAnimationScale.Easing)
                         .OnComplete(() =>
                         {
-                            Rect.DOScale(currentScale, OnClickAnimationScale.Duration * 0.5f)
+                            Rect.DOScale(initialScale, OnClickAnimationScale.Duration * 0.5f)
                                 .SetEase(OnClickAnimationScale.Easing)
                                 .OnComplete(OnClickBehaviour);
                         });

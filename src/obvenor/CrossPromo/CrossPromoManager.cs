@@ -50,8 +50,7 @@ namespace obvenor.CrossPromo
 
             if (valid.Count > 0)
             {
-                var vals = valid.RandomItem();
-                _currentPromoData = new CrossPromoData(vals);
+                _currentPromoData = new CrossPromoData(valid.RandomItem());
 
                 string idToFind = "crosspromostatic_" + _currentPromoData.VideoAsset.Id.Substring(
                     "crosspromo_".Length);

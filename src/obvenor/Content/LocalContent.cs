@@ -177,11 +177,10 @@ namespace obvenor.Content
                 {
                     try
                     {
-                        var deserialized = _formatter.Deserialize(stream);
-                        var value = deserialized as List<ContentAsset>;
-                        if (value != null)
+                        var loadedAssets = _formatter.Deserialize(stream) as List<ContentAsset>;
+                        if (loadedAssets != null)
                         {
-                            _assets = value;
+                            _assets = loadedAssets;
                             Utils.Logger.Info($"Loaded {_assets.Count} assets from {FilePath}");
                         }
                         else

@@ -205,7 +205,7 @@ namespace obvenor
             }
             if (!Obvenor.IsAdTypeSupported("video"))
             {
-                Logger.Error($"{"video"} is not enabled for this application!");
+                Logger.Error("video is not enabled for this application!");
                 onFailed?.Invoke();
                 return false;
             }

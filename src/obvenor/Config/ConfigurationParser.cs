@@ -105,7 +105,7 @@ namespace obvenor.Config
                     }
                     catch (Exception ex)
                     {
-                        Logger.Error($"content parse error: " + ex.Message);
+                        Logger.Error("content parse error: " + ex.Message);
                     }
                 }
             }

@@ -115,7 +115,7 @@ public class Cell : MonoBehaviour {
     }
 
     public GameObject createResource(float ener) {
-        GameObject created = (GameObject)Instantiate(resourceMiniature);
+        GameObject created = Instantiate(resourceMiniature);
         created.transform.position = transform.position;
         Resource res = created.AddComponent<Resource>();
         res.currentEnergy = ener;
@@ -134,7 +134,7 @@ public class Cell : MonoBehaviour {
 
         int chance = Random.Range(0, modelsPrefabs.Length);
 
-        GameObject created = (GameObject)Instantiate(modelsPrefabs[chance].gameObject);
+        GameObject created = Instantiate(modelsPrefabs[chance].gameObject);
         created.transform.parent = transform;
         created.transform.localPosition = Vector3.zero;
         currentModel = created.GetComponent<CellModel>();

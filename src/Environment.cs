@@ -127,7 +127,7 @@ public class Environment : MonoBehaviour {
     }
 
     public void spawnFish(GameObject fishPrefab, FishData fi, Vector3 pos, bool canRunBooster = false, float delTime = 0f) {
-        GameObject go1 = (GameObject)GameObject.Instantiate(fishPrefab);
+        GameObject go1 = GameObject.Instantiate(fishPrefab);
         Fish fi1 = go1.GetComponent<Fish>();
 
         fi1.transform.parent = board.transform;

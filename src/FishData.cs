@@ -57,13 +57,12 @@ public class FishData : CardData
 		// The catalogue number is one-based and zero-padded to three digits, so dataId 4 gives
 		// "#005"; numbers of three or more digits get no padding.
 		string ID = (this.dataId + 1).ToString();
-		int num = ID.Length;
-		string text = string.Empty;
-		for (int i = num; i < 3; i++)
+		string padding = string.Empty;
+		for (int i = ID.Length; i < 3; i++)
 		{
-			text += "0";
+			padding += "0";
 		}
-		return "#" + text + ID;
+		return "#" + padding + ID;
 	}
 
 	/// <summary>

@@ -132,9 +132,9 @@ public class Cell : MonoBehaviour {
             Destroy(currentModel.gameObject);
         }
 
-        int chance = Random.Range(0, modelsPrefabs.Length);
+        int modelIndex = Random.Range(0, modelsPrefabs.Length);
 
-        GameObject created = Instantiate(modelsPrefabs[chance].gameObject);
+        GameObject created = Instantiate(modelsPrefabs[modelIndex].gameObject);
         created.transform.parent = transform;
         created.transform.localPosition = Vector3.zero;
         currentModel = created.GetComponent<CellModel>();

@@ -268,10 +268,10 @@ public class Environment : MonoBehaviour {
         BlocksLevel currentLevel = board.getBlockLevel();
         if (currentLevel != null) {
             Debug.Log("Initiating get outer " + Time.time);
-            BlockLayer firstLayer = currentLevel.getAlmostLastLayer();
+            BlockLayer almostLastLayer = currentLevel.getAlmostLastLayer();
 
-            if (firstLayer != null) {
-                Cell firstCell = firstLayer.getFirstCell();
+            if (almostLastLayer != null) {
+                Cell firstCell = almostLastLayer.getFirstCell();
                 if (firstCell != null) {
                     GameEngine.instance.fitCameraToTransform(firstCell.transform, true);
                 }

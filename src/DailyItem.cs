@@ -17,9 +17,9 @@ public class DailyItem : MonoBehaviour
     }
 
     public System.DateTime getLastTime(){
-        long binary = ObscuredPrefs.GetLong(itemKey);
+        long fileTime = ObscuredPrefs.GetLong(itemKey);
 
-        System.DateTime dt = System.DateTime.FromFileTime(binary);
+        System.DateTime dt = System.DateTime.FromFileTime(fileTime);
 
         return dt;
     }
@@ -28,9 +28,9 @@ public class DailyItem : MonoBehaviour
     public bool checkShouldGive()
     {
 
-        long binary = ObscuredPrefs.GetLong(itemKey);
+        long fileTime = ObscuredPrefs.GetLong(itemKey);
 
-        System.DateTime dt = System.DateTime.FromFileTime(binary);
+        System.DateTime dt = System.DateTime.FromFileTime(fileTime);
 
         System.DateTime current = System.DateTime.Now;
 

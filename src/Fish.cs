@@ -460,9 +460,9 @@ public class Fish : MonoBehaviour {
 
         if(state == HeroState.CUTTING_CELL) {
             if (currentTarget != null && !currentTarget.isCleared()) {
-                float targ = currentTarget.decreaseEnergy(fishData.hitStrength);
+                float harvested = currentTarget.decreaseEnergy(fishData.hitStrength);
 
-                GameObject res = currentTarget.createResource(targ);
+                GameObject res = currentTarget.createResource(harvested);
                 model.setResource(res);
 
                 environment.handleFishHitted(this, currentTarget);

@@ -81,7 +81,7 @@ public class FishCard : Card{
 	{
 		// The background index comes from the tens digit of dataId, so ids 20 to 29 use background
 		// 2. Ids beyond the array length leave backNormal and backFirst unchanged.
-		int l = data.dataId / 10;
+		int backIndex = data.dataId / 10;
 		for(int i = 0; i < backNormals.Length; ++i)
 		{
 			backNormals[i].SetActive(false);
@@ -94,12 +94,12 @@ public class FishCard : Card{
 				backFirsts[i] = backFirstsPets[i];
 			}
 
-			if(i == l)
+			if(i == backIndex)
 			{
-				backNormal = backNormals[l];
-				backFirst = backFirsts[l];
+				backNormal = backNormals[backIndex];
+				backFirst = backFirsts[backIndex];
 			}
-			lockedBacks[i].SetActive(i == l);
+			lockedBacks[i].SetActive(i == backIndex);
 		}
 	}
 

@@ -170,9 +170,9 @@ public class AdvertsManager : AdvertisingNetwork {
 				}
 			}
 		}
-		AdvertisingNetwork na = getNetworkToShow(availableNetworks, false);
-		if (na != null) {
-			na.showInterstitial ();
+		AdvertisingNetwork netToShow = getNetworkToShow(availableNetworks, false);
+		if (netToShow != null) {
+			netToShow.showInterstitial ();
 		}
 	}
 
@@ -226,9 +226,9 @@ public class AdvertsManager : AdvertisingNetwork {
 
 	public override bool hasVideo(){
 		if (useObvenor) {
-			bool ef = ObvenorAdsManager.HasRewardedVideo ();
-			Debug.Log ("HAS REWARDED VIDEO: " + ef);
-			return ef;
+			bool hasRewardedVideo = ObvenorAdsManager.HasRewardedVideo ();
+			Debug.Log ("HAS REWARDED VIDEO: " + hasRewardedVideo);
+			return hasRewardedVideo;
 		}
 		foreach (AdvertisingNetwork network in networks) {
 			if (network.supportsVideo && network.available() && network.hasVideo ()) {

@@ -9,11 +9,11 @@ public class AquariumContainer : MonoBehaviour{
 	/// <summary>
 	/// Key for the stored selected aquarium index.
 	/// </summary>
-	protected ObscuredString kk = "fvuivdbivivbiwr444430990w";
+	protected ObscuredString storeKey = "fvuivdbivivbiwr444430990w";
 
 	private void Awake() {
 		// Loads the saved index, which is 0 when nothing is stored, replacing the default of 1.
-		currentAquarium = ObscuredPrefs.GetInt(kk);
+		currentAquarium = ObscuredPrefs.GetInt(storeKey);
 	}
 
 	public int getSelectedAquarium() {
@@ -37,7 +37,7 @@ public class AquariumContainer : MonoBehaviour{
 		for (int i=0; i<aquariums.Count; i++) {
 			if (aquariums[i] == aq) {
 				currentAquarium = i;
-				ObscuredPrefs.SetInt(kk, currentAquarium);
+				ObscuredPrefs.SetInt(storeKey, currentAquarium);
                 ObscuredPrefs.Save();
 				return;
 			}

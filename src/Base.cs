@@ -132,9 +132,9 @@ public class Base : MonoBehaviour {
             resources.Add(tr);
             // Only the latest 100 shown resources are kept; the oldest is destroyed first.
             if (resources.Count > 100) {
-                Transform ofc = resources[0];
+                Transform oldest = resources[0];
                 resources.RemoveAt(0);
-                Destroy(ofc.gameObject);
+                Destroy(oldest.gameObject);
             }
         }
     }

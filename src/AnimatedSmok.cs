@@ -105,8 +105,7 @@ public class AnimatedSmok : MonoBehaviour {
 	/// Always returns base plus a random part, 1 to 1.3 seconds; start is not used.
 	/// </summary>
 	protected float getNextFlamesTimeout(bool start) {
-		float initial = baseFlamesTimeout + Random.value * randTimeout;
-		return initial;
+		return baseFlamesTimeout + Random.value * randTimeout;
 
 	}
 

@@ -99,8 +99,7 @@ public class AttackScene : MonoBehaviour {
             for (int x = 0; x < x_num; x++) {
                 Vector3 pos = firstPos + new Vector3(x, y, y * z_base);
 
-                GameObject cl = createCell(pos);
-                cl.GetComponent<Cell>().createModel(false);
+                createCell(pos).GetComponent<Cell>().createModel(false);
             }
         }
     }
@@ -435,8 +434,7 @@ public class AttackScene : MonoBehaviour {
     Fish spawnHero(Vector3 pos, FishData pref) {
 
         GameObject fishObj = GameObject.Instantiate(pref.fishPrefab, pos, Quaternion.identity);
-        Fish fish = fishObj.GetComponent<Fish>();
-        return fish;
+        return fishObj.GetComponent<Fish>();
     }
 
     /// <summary>

@@ -33,8 +33,8 @@ public class BlockLayer : MonoBehaviour {
         Vector3 p2 = firstPos + Vector3.down * (number - 1) * cellSize;
         Vector3 diff = cellSize * Vector3.right;
         for (int i = 0; i < number; i++) {
-            Cell cl = spawnCell(getCellPrefab(), pos, cellSize, clearFactor, i == 0);
-            Cell cl2 = spawnCell(getCellPrefab(), p2, cellSize, clearFactor);
+            spawnCell(getCellPrefab(), pos, cellSize, clearFactor, i == 0);
+            spawnCell(getCellPrefab(), p2, cellSize, clearFactor);
             pos = pos + diff;
             p2 = p2 + diff;
         }
@@ -43,8 +43,8 @@ public class BlockLayer : MonoBehaviour {
         p2 = pos + Vector3.right * (number - 1) * cellSize;
         diff = cellSize * Vector3.down;
         for (int k = 0; k < number - 2; k++) {
-            Cell cl = spawnCell(getCellPrefab(), pos, cellSize, clearFactor);
-            Cell cl2 = spawnCell(getCellPrefab(), p2, cellSize, clearFactor);
+            spawnCell(getCellPrefab(), pos, cellSize, clearFactor);
+            spawnCell(getCellPrefab(), p2, cellSize, clearFactor);
             pos = pos + diff;
             p2 = p2 + diff;
         }

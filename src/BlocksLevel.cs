@@ -216,8 +216,7 @@ public class BlocksLevel : MonoBehaviour {
         int index = (int)Mathf.Round(maxNumber) - 1;
 
         if (index >= 0 && layers.Count > index) {
-            Cell cell = layers[index].getCellAtPosition(pos, all);
-            return cell;
+            return layers[index].getCellAtPosition(pos, all);
         }
 
         return null;

@@ -190,7 +190,7 @@ public class Board : MonoBehaviour {
         if (index > bases.Count - 1) {
             index = bases.Count - 1;
         }
-        GameObject created = (GameObject)Instantiate(bases[index].gameObject);
+        GameObject created = Instantiate(bases[index].gameObject);
         return created.GetComponent<Base>();
     }
 
@@ -238,7 +238,7 @@ public class Board : MonoBehaviour {
         for (int a = 0; a < backgroundSize; a++) {
             currPos = startC + a * Vector3.down;
             for (int b = 0; b < backgroundSize; b++) {
-                GameObject created = (GameObject)Instantiate(getRandomBack(), currPos, Quaternion.identity);
+                GameObject created = Instantiate(getRandomBack(), currPos, Quaternion.identity);
                 created.transform.parent = backgroundPos;
                 currPos += Vector3.right;
             }
@@ -279,7 +279,7 @@ public class Board : MonoBehaviour {
 
     protected BlocksLevel createBlockLevel(float size, int index, int numberInLayer, float factor) {
         Debug.Log("Creating block with size: " + size);
-        GameObject created = (GameObject)Instantiate(blocksLevel);
+        GameObject created = Instantiate(blocksLevel);
         BlocksLevel level = created.GetComponent<BlocksLevel>();
         level.transform.parent = transform;
         level.transform.localScale = Vector3.one;

@@ -52,7 +52,7 @@ public class BlocksLevel : MonoBehaviour {
 
         // Each ring owns an equal slice of factor; with 4 rings and factor 0.6, rings 0 and 1 are
         // fully cleared, ring 2 is 40% cleared and ring 3 is untouched.
-        float factorLayer = (float)1 / numberOfLayers;
+        float factorLayer = 1f / numberOfLayers;
 
         float factorCalculator = factorLayer;
 
@@ -311,7 +311,7 @@ public class BlocksLevel : MonoBehaviour {
         }
         Debug.Log("TOTAL LEVEL ENER: " + sum);
         // Unweighted mean of the ring factors; with no rings this divides by zero.
-        return sum / (float)layers.Count;
+        return sum / layers.Count;
 
     }
 

@@ -752,7 +752,7 @@ public class GUIController : UIMasterCanvas
     protected void setPets()
     {
         // Merge and pets objects are mutually exclusive; exactly one set is active.
-        bool pets = (bool)GameEngine.instance.playerVals.petsEmpire;
+        bool pets = GameEngine.instance.playerVals.petsEmpire;
         for(int i = 0; i < mergeObjects.Length; i++)
         {
             mergeObjects[i].SetActive(!pets);

@@ -73,7 +73,7 @@ public class ParticlesProducer : MonoBehaviour
     {
         // The array must be non-empty.
         int type = UnityEngine.Random.Range(0, particles.Length);
-        GameObject go = Instantiate(particles[type]) as GameObject;
+        GameObject go = Instantiate(particles[type]);
         go.transform.position = GameEngine.instance.guiController.transform.position;
         go.transform.SetParent(transform);
         go.transform.rotation = Quaternion.Euler(0, 0, UnityEngine.Random.value * 360f);

@@ -40,6 +40,6 @@ public class StoredFloat : StoredValue
     {
         base.clear();
         // Clearing stores 0 and saves it at once.
-        setValue((object)0f);
+        setValue(0f);
     }
 }

@@ -44,6 +44,6 @@ public class StoredInt : StoredValue
     {
         base.clear();
         // Clearing writes defaultVal back to prefs, not zero.
-        setValue((object)defaultVal);
+        setValue(defaultVal);
     }
 }

@@ -41,6 +41,6 @@ public class StoredLong : StoredValue
     public override void clear()
     {
         base.clear();
-        setValue((object)defValue);
+        setValue(defValue);
     }
 }

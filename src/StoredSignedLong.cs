@@ -41,6 +41,6 @@ public class StoredSignedLong : StoredValue
     public override void clear()
     {
         base.clear();
-        setValue((object)defValue);
+        setValue(defValue);
     }
 }

@@ -58,7 +58,7 @@ public class TimedItem : MonoBehaviour
     {
         // Elapsed time is the time before load plus play time since the last take. For example,
         // 10s stored, 5s played and a 30s wait gives 0.5.
-        return Mathf.Clamp01(((float)secondsFromLast + (Time.time - lastTakeTime)) / currentTimeout);
+        return Mathf.Clamp01((secondsFromLast + (Time.time - lastTakeTime)) / currentTimeout);
     }
 
     static public string formatTime(float val)
@@ -109,7 +109,7 @@ public class TimedItem : MonoBehaviour
 
     public string getRemainingTime()
     {
-        float val = currentTimeout - (Time.time - lastTakeTime) - (float)secondsFromLast;
+        float val = currentTimeout - (Time.time - lastTakeTime) - secondsFromLast;
         if(val < 0)
         {
             val = 0;
@@ -121,7 +121,7 @@ public class TimedItem : MonoBehaviour
 
     public bool isAvailable()
     {
-        return ((float)secondsFromLast + (Time.time - lastTakeTime)) >= currentTimeout;
+        return (secondsFromLast + (Time.time - lastTakeTime)) >= currentTimeout;
     }
 
     void Update()

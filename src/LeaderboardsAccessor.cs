@@ -132,7 +132,6 @@ public class LeaderboardsAccessor : MonoBehaviour
         else
         {
             Debug.Log("GC Failed to authenticate");
-            var autoAuthentication = PlayerPrefs.GetInt(authenSkipKey, 0);
             PlayerPrefs.SetInt(authenSkipKey, 1);
             PlayerPrefs.Save();
         }

@@ -59,7 +59,7 @@ public class ParticlesProducer : MonoBehaviour
             if (Time.time - lastProd >= nextPartTimeout)
             {
                 lastProd = Time.time;
-                GameObject prod = createParticle();
+                createParticle();
             }
 
             if (endTime != -1 && Time.time > endTime)

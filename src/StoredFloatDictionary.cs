@@ -51,7 +51,6 @@ public class StoredFloatDictionary : StoredValue
     public override void save()
     {
         Dictionary<int, float>.Enumerator en = data.GetEnumerator();
-        string raw = string.Empty;
         StringBuilder sb = new StringBuilder();
         int c = 0;
         while (en.MoveNext())

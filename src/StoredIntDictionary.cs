@@ -53,15 +53,13 @@ public class StoredIntDictionary : StoredValue
 
         // Stores an empty string, which load reads back as an empty map.
         data = new Dictionary<int, int>();
-        string raw = string.Empty;
-        ObscuredPrefs.SetString(storeKey, raw);
+        ObscuredPrefs.SetString(storeKey, string.Empty);
         ObscuredPrefs.Save();
     }
 
     public override void save()
     {
         Dictionary<int, int>.Enumerator en = data.GetEnumerator();
-        string raw = string.Empty;
         StringBuilder sb = new StringBuilder();
         int c = 0;
         while(en.MoveNext())

@@ -46,14 +46,12 @@ public class StoredIntList : StoredValue
         base.clear();
 
         data = new List<int>();
-        string raw = string.Empty;
-        ObscuredPrefs.SetString(storeKey, raw);
+        ObscuredPrefs.SetString(storeKey, string.Empty);
         ObscuredPrefs.Save();
     }
 
     public override void save()
     {
-        string raw = string.Empty;
         StringBuilder sb = new StringBuilder();
         for(int i = 0; i < data.Count; i++ )
         {

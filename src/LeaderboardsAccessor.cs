@@ -445,7 +445,7 @@ public class LeaderboardsAccessor : MonoBehaviour
 
 
         ILeaderboard leaderboard = Social.CreateLeaderboard();
-        leaderboard.id = getLeaderboardName(3);
+        leaderboard.id = getLeaderboardName((int)LeaderboardType.LEVEL);
         leaderboard.userScope = UserScope.Global;
         int rankToLoadFrom = Mathf.Max(rank - 10, 1);
         Debug.Log("GC guery from rank: " + rankToLoadFrom);

@@ -369,9 +369,9 @@ public class GUIController : UIMasterCanvas
     public void showMaskOnGameplayPosition(Vector3 pos)
     {
         // The mask is placed using the gameplay camera's viewport, scaled to the canvas size.
-        Vector2 nv = mapWorldPointToCanvas(pos);
+        Vector2 canvasPos = mapWorldPointToCanvas(pos);
         RectTransform rt = maskGameplayScreen.GetComponent<RectTransform>();
-        rt.anchoredPosition = nv;
+        rt.anchoredPosition = canvasPos;
         Show(maskGameplayScreen);
     }
 
@@ -396,14 +396,14 @@ public class GUIController : UIMasterCanvas
     {
         // Returns true only when this call made the screen appear. Later calls just update the
         // value.
-        bool re = false;
+        bool shown = false;
         if (!attackValueScreen.isVisible())
         {
             Show(attackValueScreen);
-            re = true;
+            shown = true;
         }
         attackValue.text = val.ToString();
-        return re;
+        return shown;
     }
 
     public void hideMaskFocus()
@@ -413,10 +413,10 @@ public class GUIController : UIMasterCanvas
 
     public Vector2 mapScreenPointToRectTransformPoint(RectTransform rect, Vector2 pos)
     {
-        Vector2 pp = Vector2.zero;
+        Vector2 localPoint = Vector2.zero;
         // The GUI camera must be the one rendering the canvas, or the local point is offset.
-        RectTransformUtility.ScreenPointToLocalPointInRectangle(rect, pos, guiCamera, out pp);
-        return pp;
+        RectTransformUtility.ScreenPointToLocalPointInRectangle(rect, pos, guiCamera, out localPoint);
+        return localPoint;
 
     }
 
@@ -628,10 +628,10 @@ public class GUIController : UIMasterCanvas
     {
         // The button's world position is converted to screen space and then into canvas-local
         // space, so it works with the canvas camera.
-        Vector3 pp = RectTransformUtility.WorldToScreenPoint(guiCamera, rt.position);
-        Debug.Log("SCR POS: " + pp);
+        Vector3 screenPos = RectTransformUtility.WorldToScreenPoint(guiCamera, rt.position);
+        Debug.Log("SCR POS: " + screenPos);
         Vector2 anchp;
-        RectTransformUtility.ScreenPointToLocalPointInRectangle(canvasRect, pp, guiCamera, out anchp);
+        RectTransformUtility.ScreenPointToLocalPointInRectangle(canvasRect, screenPos, guiCamera, out anchp);
         // The number starts 100 canvas units above the point so it does not cover the source.
         showIncomeBonus(v, anchp + Vector2.up * 100f, coins);
     }
@@ -656,9 +656,9 @@ public class GUIController : UIMasterCanvas
         income.GetComponent<IncomeBonus>().show(val);
     }
 
-    public void updateMultiplier(int ul)
+    public void updateMultiplier(int multiplier)
     {
-        buyMultiplier.text = "x" + ul;
+        buyMultiplier.text = "x" + multiplier;
     }
 
     public void updateLevelFactor(float factor)

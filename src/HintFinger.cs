@@ -52,30 +52,30 @@ public class HintFinger : MonoBehaviour
         Vector2 destPos =  mapScreenPointToCanvas(screenPos);
         // The bottom variant starts 80 pixels below the screen at the same x; side variants start
         // 100 pixels beyond whichever edge is nearer.
-        Vector2 tapPos = new Vector2(screenPos.x, -80);
+        Vector2 startPos = new Vector2(screenPos.x, -80);
         if (!bottom)
         {
             float orot = rightRot;
             if (screenPos.x < Screen.width / 2)
             {
                 orot = -orot;
-                tapPos = new Vector2(-100, screenPos.y);
+                startPos = new Vector2(-100, screenPos.y);
             }else
             {
-                tapPos = new Vector2(Screen.width + 100, screenPos.y);
+                startPos = new Vector2(Screen.width + 100, screenPos.y);
             }
             botFinger.rotation = Quaternion.Euler(0,0, orot);
         }else
         {
             botFinger.rotation = Quaternion.Euler(0, 0, bottomRot);
         }
-        tapPos = mapScreenPointToCanvas(tapPos);
-        tr.anchoredPosition = tapPos;
+        startPos = mapScreenPointToCanvas(startPos);
+        tr.anchoredPosition = startPos;
         moveTween = tr.DOAnchorPos(destPos, moveTime).SetEase(Ease.Linear);
         // Timeline: move 0.1 s, shrink 0.1 s, grow 0.1 s, then move back, which starts at 0.3 s.
         scaleTween = tr.DOScale(smallScale, 0.10f).SetDelay(moveTime).SetEase(Ease.Linear);
         scaleTween2 = tr.DOScale(Vector3.one, 0.10f).SetDelay(moveTime + 0.1f).SetEase(Ease.Linear);
-        moveTween2 = tr.DOAnchorPos(tapPos, moveTime).SetDelay(moveTime + 0.2f).SetEase(Ease.Linear);
+        moveTween2 = tr.DOAnchorPos(startPos, moveTime).SetDelay(moveTime + 0.2f).SetEase(Ease.Linear);
 
     }
 

@@ -13,7 +13,7 @@ public class PinchToZoom : MonoBehaviour
 
     public FollowCamera cam;
 
-    List<Vector2> pp = new List<Vector2>();
+    List<Vector2> touchPoints = new List<Vector2>();
 
     protected float minMove = 0.3f;
 
@@ -80,22 +80,22 @@ public class PinchToZoom : MonoBehaviour
             currentState = PinchState.NONE;
             return;
         }
-        pp.Clear();
+        touchPoints.Clear();
         for (int i = 0; i < Input.touchCount; ++i)
         {
             if (Input.touches[i].phase == TouchPhase.Began || Input.touches[i].phase == TouchPhase.Moved || Input.touches[i].phase == TouchPhase.Stationary)
             {
-                pp.Add(Input.touches[i].position);
-                if (pp.Count == 2)
+                touchPoints.Add(Input.touches[i].position);
+                if (touchPoints.Count == 2)
                 {
                     break;
                 }
             }
         }
-        if (pp.Count >= 2)
+        if (touchPoints.Count >= 2)
         {
-            Vector3 p1 = cam.cam.ScreenToWorldPoint(pp[0]);
-            Vector3 p2 = cam.cam.ScreenToWorldPoint(pp[1]);
+            Vector3 p1 = cam.cam.ScreenToWorldPoint(touchPoints[0]);
+            Vector3 p2 = cam.cam.ScreenToWorldPoint(touchPoints[1]);
             if (currentState == PinchState.NONE)
             {
                 currentState = PinchState.PINCHING;

@@ -54,7 +54,7 @@ public class SpinWheel : MonoBehaviour {
 
         // Random starting type from 0 to 2; types then cycle, so each type fills about a third of
         // the slices.
-        int typeCount = (int)(UnityEngine.Random.value * 3f);
+        int typeIndex = (int)(UnityEngine.Random.value * 3f);
 
         int diamonds = 4 + (int)(UnityEngine.Random.value * 4f);
 
@@ -72,7 +72,7 @@ public class SpinWheel : MonoBehaviour {
         for (int i = 0; i < 8; ++i)
         {
 
-            FieldType fft = (FieldType)typeCount;
+            FieldType fft = (FieldType)typeIndex;
             GameObject go = Instantiate(fieldPrefab, initialPos.position, Quaternion.identity);
             go.transform.SetParent(transform);
             WheelField wf = go.GetComponent<WheelField>();
@@ -104,10 +104,10 @@ public class SpinWheel : MonoBehaviour {
             }
             wf.init(fft, howMuch, data);
             fields.Add(wf);
-            typeCount++;
-            if (typeCount > 2)
+            typeIndex++;
+            if (typeIndex > 2)
             {
-                typeCount = 0;
+                typeIndex = 0;
             }
             currAng += rAng;
         }
@@ -119,9 +119,9 @@ public class SpinWheel : MonoBehaviour {
         amount = 1;
         if (ft == FieldType.HERO)
         {
-            int a = 1;
-            dat = GameEngine.instance.getRandomUnlockedHero(out a);
-            amount = a;
+            int heroAmount = 1;
+            dat = GameEngine.instance.getRandomUnlockedHero(out heroAmount);
+            amount = heroAmount;
         }
         return dat;
     }

@@ -27,14 +27,14 @@ public class SmokManager : MonoBehaviour
         {
             int layers = board.getBlockLevel().getLayers();
             // Scale grows with board layers: 4 layers gives 1.0, 8 layers gives about 1.87.
-            float speedMul = Mathf.Pow(layers / 4.0f, 0.9f);
+            float scaleMul = Mathf.Pow(layers / 4.0f, 0.9f);
 
             if (currentSmok == null)
             {
                 GameObject newSmok = GameObject.Instantiate(smokPrefab);
                 currentSmok = newSmok.GetComponent<AnimatedSmok>();
                 currentSmok.transform.parent = transform;
-                currentSmok.transform.localScale *= speedMul;
+                currentSmok.transform.localScale *= scaleMul;
                 currentSmok.init(board.getBottomLeftPlayableCell().transform.position, board.getTopRightPlayableCell().transform.position,
                     GameEngine.instance.followCamera.getLeftSide(), GameEngine.instance.followCamera.getRightSide(), energy, diamonds,hasDiamonds);
             }

@@ -488,7 +488,7 @@ public class LeaderboardsAccessor : MonoBehaviour
         Debug.Log("Loaded players for current rank");
     }
 
-    public UserScoreData getOpponentForRace(int likes, float weekerProbability)
+    public UserScoreData getOpponentForRace(int strength, float weekerProbability)
     {
         UserScoreData res = null;
 
@@ -497,7 +497,7 @@ public class LeaderboardsAccessor : MonoBehaviour
         {
             for (int i = 0; i < sortedPlayers.Count; i++)
             {
-                if (sortedPlayers[i].playerStrength > likes && sortedPlayers[i].playerStrength - likes < 50)
+                if (sortedPlayers[i].playerStrength > strength && sortedPlayers[i].playerStrength - strength < 50)
                 {
                     biggerStrength.Add(sortedPlayers[i]);
                 }
@@ -507,7 +507,7 @@ public class LeaderboardsAccessor : MonoBehaviour
         {
             for (int i = 0; i < sortedPlayers.Count; i++)
             {
-                if (sortedPlayers[i].playerStrength <= likes && sortedPlayers[i].userId != Social.localUser.id)
+                if (sortedPlayers[i].playerStrength <= strength && sortedPlayers[i].userId != Social.localUser.id)
                 {
                     biggerStrength.Add(sortedPlayers[i]);
                 }

@@ -33,7 +33,7 @@ public class SpecialCard : FishCard
             hitIncome.anchoredPosition = new Vector2(-13, hitIncome.anchoredPosition.y);
         } else
         {
-            hitIncome.anchoredPosition = new Vector2(00, hitIncome.anchoredPosition.y);
+            hitIncome.anchoredPosition = new Vector2(0, hitIncome.anchoredPosition.y);
         }
 
         if (fish.localizedName != null)

@@ -56,7 +56,7 @@ public class BlocksLevel : MonoBehaviour {
 
         float factorCalculator = factorLayer;
 
-        float curentCurpFactor = 0;
+        float layerStartFactor = 0;
 
         if (GameEngine.instance.playerVals.allItems) {
             allowedLevel = 10;
@@ -69,7 +69,7 @@ public class BlocksLevel : MonoBehaviour {
                 if (factor - factorCalculator >= 0) {
                     percInClear = 1;    
                 } else {
-                    percInClear = Mathf.Max(0, (factor - curentCurpFactor)/ factorLayer);
+                    percInClear = Mathf.Max(0, (factor - layerStartFactor)/ factorLayer);
                 }
                 Debug.Log("LAYERS FACTOR: " + percInClear);
                 // Each ring holds two more cells per side than the previous one, and addLayer
@@ -79,7 +79,7 @@ public class BlocksLevel : MonoBehaviour {
         
             pos += offset;
             res += 2;
-            curentCurpFactor = factorCalculator;
+            layerStartFactor = factorCalculator;
             factorCalculator += factorLayer;
 
 
@@ -225,13 +225,13 @@ public class BlocksLevel : MonoBehaviour {
     public Cell getRandomCell(int hitStrength, Vector3 srcpos) {
 
         Cell foundCell = null;
-        bool verticalCells = true;
+        bool exactValue = true;
         bool checkUsed = true;
 
-        // Runs once, with a == 1, so verticalCells is always false and checkUsed is always false.
+        // Runs once, with a == 1, so exactValue is always false and checkUsed is always false.
         for (int a = 1; a < 2; a++) {
 
-            verticalCells = (a == 0);
+            exactValue = (a == 0);
             checkUsed = false;
 
 
@@ -243,7 +243,7 @@ public class BlocksLevel : MonoBehaviour {
                     if (layers[b].isMoreThanHalfCleared() && b < layers.Count - 1 && !layers[b + 1].isCleared() && Random.value > 0.5f) {
                         l = layers[b + 1];
                     }
-                    foundCell = l.getRandomCell(hitStrength, verticalCells, checkUsed, srcpos);
+                    foundCell = l.getRandomCell(hitStrength, exactValue, checkUsed, srcpos);
                     if (foundCell != null) {
                         return foundCell;
                     }

@@ -120,15 +120,9 @@ public class CellModel : MonoBehaviour {
             spr.DOFade(0, showSpeed * 2).SetDelay(showSpeed / 2);
         }
 
-        // Only cells that took an animation slot give one back; the clamp keeps the shared counter
-        // from going negative.
+        // Only cells that took an animation slot give one back.
         if (anim != null && animWorking) {
-            animWorking = false;
-            currentAnims--;
-
-            if (currentAnims < 0) {
-                currentAnims = 0;
-            }
+            releaseAnimSlot();
             anim.AnimationState.ClearTrack(0);
         }
     }
@@ -136,8 +130,17 @@ public class CellModel : MonoBehaviour {
     // A model destroyed without hide, under a new base or with its cell, gives its slot back too.
     void OnDestroy() {
         if (animWorking) {
-            animWorking = false;
-            currentAnims--;
+            releaseAnimSlot();
+        }
+    }
+
+    // The clamp keeps the shared counter from going negative.
+    protected void releaseAnimSlot() {
+        animWorking = false;
+        currentAnims--;
+
+        if (currentAnims < 0) {
+            currentAnims = 0;
         }
     }
 

@@ -52,7 +52,7 @@ namespace obvenor.AdsNetworks
             // A metadata count of zero or less makes this pop straight away, so such a network is
             // skipped. If every network has such a count, popping would only refill the stack and
             // recurse forever, so the top one is served instead.
-            if (_networks.All(t => Obvenor.HasMetadataKey(t.NetworkName) && Obvenor.GetMetadataValue(t.NetworkName, 0) <= 0))
+            if (_networks.All(t => RepeatCount(t) <= 0))
                 return _networksStacks.Peek();
             _networksStacks.Pop();
             StackUpdated();
@@ -74,13 +74,17 @@ namespace obvenor.AdsNetworks
         {
             if (_networksStacks.Count > 0)
             {
-                var top = _networksStacks.Peek();
-                // Repeat count comes from a metadata key equal to the network name; without the
-                // key each network is served once per cycle.
-                _currentNetworkLeft = Obvenor.HasMetadataKey(top.NetworkName)
-                    ? Obvenor.GetMetadataValue(top.NetworkName, 0)
-                    : 1;
+                _currentNetworkLeft = RepeatCount(_networksStacks.Peek());
             }
+        }
+
+        // Repeat count comes from a metadata key equal to the network name; without the key each
+        // network is served once per cycle.
+        private static int RepeatCount(AdsNetworkInfo network)
+        {
+            return Obvenor.HasMetadataKey(network.NetworkName)
+                ? Obvenor.GetMetadataValue(network.NetworkName, 0)
+                : 1;
         }
     }
 }

@@ -77,7 +77,7 @@ namespace PRIVINO
                 foreach (UIElement e in _elements)
                 {
                     // Elements that start hidden stay hidden on Show unless BringInOnIn is set.
-                    if (e.HideOnStart && !e.BringInOnIn)
+                    if (StaysHiddenOnShow(e))
                         continue;
                     StartCoroutine(e.AnimateIn());
                 }
@@ -136,7 +136,7 @@ namespace PRIVINO
             {
                 foreach (UIElement e in _elements)
                 {
-                    if (desiredState == UIElement.State.Idle && e.HideOnStart && !e.BringInOnIn) continue;
+                    if (desiredState == UIElement.State.Idle && StaysHiddenOnShow(e)) continue;
                     if (e.ElementState != desiredState)
                     {
                         return false;
@@ -145,6 +145,11 @@ namespace PRIVINO
             }
 
             return true;
+        }
+
+        private static bool StaysHiddenOnShow(UIElement e)
+        {
+            return e.HideOnStart && !e.BringInOnIn;
         }
 
         /// <summary>
